@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Pathfinding;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Random = System.Random;
 
 public class EvilGard: MonoBehaviour
@@ -2427,9 +2426,6 @@ public class EvilGard: MonoBehaviour
         currentCommandedTask = null;
 
         LastGuardCommandTaskType = GuardCommandTaskType.Nothing;
-
-        // The state ends as Nothing, which neither patrols nor chases until doEnemies changes it.
-        guardState = GuardState.Nothing;
 
         distanceToDestination = 0f;
 

@@ -41,8 +41,8 @@ public class Hovl_LaserV2 : MonoBehaviour
         Hit = HitEffect.GetComponentsInChildren<ParticleSystem>();
 
         // Gates turned a quarter turn sideways get their X and Z box sizes swapped. Euler angles
-        // come back in 0..360, so -90 is reported as 270 and only the exact 90 case matches here.
-        if (parentRotation.eulerAngles.y == 90f || parentRotation.eulerAngles.y == -90f)
+        // come back in 0..360, so -90 is reported as 270.
+        if (parentRotation.eulerAngles.y == 90f || parentRotation.eulerAngles.y == 270f)
         {
             flipColliderSizes = true;
         }

@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using CityWFC;
-using JsonFx.Json;
+using static CityWFC;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -185,6 +184,43 @@ public class MapMakerWFC : MonoBehaviour
         cell.gObj.transform.position = new Vector3(x * 5, y, z * 5);
         cell.gObj.SetActive(true);
         cell.gObj.transform.parent = this.transform;
+    }
+
+    /// <summary>
+    /// Places a water block in the clicked cell of generateMapObj's grid (x and z step 5), then
+    /// re-tiles the four neighbours whose tile changed. Clicking a filled cell re-tiles it. Only
+    /// the placing case exists: the one caller passes remove = false.
+    /// </summary>
+    public void mapClicked(Vector3 position, bool remove)
+    {
+        int x = Mathf.RoundToInt(position.x / 5);
+        int y = (int)position.y;
+        int z = Mathf.RoundToInt(position.z / 5);
+
+        if (map[x, y, z] == null)
+        {
+            map[x, y, z] = new CellData();
+        }
+        else if (map[x, y, z].gObj != null)
+        {
+            Destroy(map[x, y, z].gObj);
+        }
+        int index = CityWFC.getSpecificBlockType(ref map, new Vector3Int(x, y, z), CityMapGenericConstants.waterBlock);
+        generateMapObj(ref map[x, y, z], index, x, y, z);
+
+        int[,] neighbors = { { x - 1, z }, { x + 1, z }, { x, z - 1 }, { x, z + 1 } };
+        for (int i = 0; i < 4; i++)
+        {
+            int nx = neighbors[i, 0];
+            int nz = neighbors[i, 1];
+            // -1 also stands for empty or off-grid cells, which are left alone.
+            int code = CityWFC.updatedNeighbor(ref map, nx, y, nz);
+            if (code != -1)
+            {
+                Destroy(map[nx, y, nz].gObj);
+                generateMapObj(ref map[nx, y, nz], code, nx, y, nz);
+            }
+        }
     }
 
     public void randomGenerator()
@@ -429,7 +465,7 @@ public class MapMakerWFC : MonoBehaviour
 
 
             string json = JsonConvert.SerializeObject(mapstruct);
-            File.WriteAllText($@"E:\investigate\investigate\Assets\StreamingAssets\training{levelToWrite}.txt", json);
+            File.WriteAllText(Path.Combine(Application.streamingAssetsPath, $"training{levelToWrite}.txt"), json);
         }
 
 

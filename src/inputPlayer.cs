@@ -245,9 +245,8 @@ public class inputPlayer : MonoBehaviour
         {
             Crouche = false;
             ct.height = 0.76f;
-            // Crouching shrinks the capsule to 0.76 high. The new center's y is derived from the
-            // stored center's x.
-            ct.center = new Vector3(characterControlerCenter.x,characterControlerCenter.x/3,characterControlerCenter.z);
+            // Crouching shrinks the capsule to 0.76 high and lowers its center to a third.
+            ct.center = new Vector3(characterControlerCenter.x,characterControlerCenter.y/3,characterControlerCenter.z);
             isCrouched = true;
         }
         
@@ -1106,15 +1105,14 @@ public class inputPlayer : MonoBehaviour
         //determine the speed
         effectiveSpeed = 0;
         bool runButtonPressed = Input.GetKey(KeyCode.LeftShift) || InGameManager.GetInstance().gameControler.canRun;
-        // Full stick deflection (magnitude above 0.85) runs by default, and holding the run key or
-        // canRun switches it back to walking. Between 0.1 and 0.85 walks, and below 0.1 stands
-        // still.
+        // Full stick deflection (magnitude above 0.85) runs while the run key is held or canRun is
+        // on, and walks otherwise. Between 0.1 and 0.85 walks, and below 0.1 stands still.
         if (walkSpeedVector.magnitude > 0.85f)
         {
-            effectiveSpeed = RunSpeed;
+            effectiveSpeed = walkSpeed;
             if (runButtonPressed)
             {
-                effectiveSpeed = walkSpeed;
+                effectiveSpeed = RunSpeed;
             }
         }
         else if (walkSpeedVector.magnitude > 0.1f)

@@ -5,7 +5,7 @@ using UnityEngine;
 /// Security camera: each frame casts a fan of rays from originPoint, draws them as lines, drops a
 /// mark where each ray lands, and raises the alarm when a ray hits a player not hidden in smoke.
 /// </summary>
-public class CircleMeshGenerator : MonoBehaviour
+public class SecurityCamera : MonoBehaviour
 {
     private Color alertColor = Color.red;
 
@@ -31,7 +31,7 @@ public class CircleMeshGenerator : MonoBehaviour
     private int currentMarks = 0;
     void Start()
     {
-        
+        InGameManager.GetInstance().addSecurityCamera(this);
         holder = new GameObject("RayLines");
         holder.transform.parent = transform;
         lineHolder = holder.transform;
@@ -180,6 +180,22 @@ public class CircleMeshGenerator : MonoBehaviour
         lr.startWidth = lineWidth;
         lr.endWidth = lineWidth;
         lr.useWorldSpace = true;
+    }
+
+    /// <summary>
+    /// Marks tinted by the last alarm go back to their original colour.
+    /// </summary>
+    public void gameRetry()
+    {
+        // No marks exist before the first scan.
+        if (markPrefabRenders == null)
+        {
+            return;
+        }
+        foreach (SpriteRenderer r in markPrefabRenders)
+        {
+            r.color = initMarkcolor;
+        }
     }
 
     void ClearOldLines()

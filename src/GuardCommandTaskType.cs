@@ -1,0 +1,19 @@
+public enum GuardCommandTaskType
+{
+    Nothing,
+    Walk,
+    Stop,
+    OpenDoor,
+    OpenDoorNo,
+    TurnLeft,
+    TurnRight,
+    Die,
+    Delay,
+    OkiSound,
+    NoSound,
+    IGoSound,
+    HoldOnSound,
+    CountDown,
+    Text,
+    HearPlayer
+}

@@ -1,0 +1,8 @@
+public enum TaskType
+{
+    walk,
+    watch,
+    crouch,
+    stand,
+    stop
+}

@@ -344,10 +344,10 @@ public static class GameScene
         eg.Coughing = a[6];
         eg.BreathDeath = a[7];
 
-        // Smaller than the controller, so rays meet the guard first; reached once the body lies free.
+        // Inside the controller's radius however the guard turns, so rays meet the guard first; reached once the body lies free.
         GameObject pickup = Obj("guardBodyPickupTrigguer", g);
         pickup.AddComponent<guardBodyPickup>().guard = eg;
-        Box(pickup, new Vector3(0.5f, 1.6f, 0.5f), new Vector3(0, 0.9f, 0), true);
+        Box(pickup, new Vector3(0.4f, 1.6f, 0.4f), new Vector3(0, 0.9f, 0), true);
         return g;
     }
 }

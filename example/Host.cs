@@ -13,8 +13,9 @@ using UnityEngine;
 
 public static class Host
 {
-    public const int SmokeLayer = 8, LaserBoxLayer = 9, WalkableLayer = 10, PathJoinLayer = 11, PathHandleLayer = 12, PlayerLayer = 13, BuildableLayer = 14;
-    public const int MainMenuScene = 0, GameSceneIndex = 1, PlannerSceneIndex = 2;
+    // Layers 8..14 in this order: Smoke, LaserBox, Walkable, PathJoin, PathHandle, Player, Buildable.
+    public const int SmokeLayer = 8, LaserBoxLayer = 9, WalkableLayer = 10, PlayerLayer = 13, BuildableLayer = 14;
+    public const int GameSceneIndex = 1, PlannerSceneIndex = 2;
 
     // On-screen joystick and buttons of the current scene, by command name.
     public static Joystick joystick;
@@ -227,7 +228,7 @@ public static class Host
             if (!p) continue;
             s.Append("player ").Append(Name(p)).Append(i == m.currentPlayerIndex ? "*" : "").Append(' ').Append(P(p.transform.position))
                 .Append(" dead=").Append(p.isDead).Append(" weapon=").Append(p.currentWeapon).Append('/').Append(p.CurrentWeaponBulletCount())
-                .Append(" state=").Append(p.input.state).Append(" crouched=").Append(p.input.isCrouched).Append('\n');
+                .Append(" state=").Append(p.input.state).Append(" crouched=").Append(p.input.isCrouched).Append(" insmoke=").Append(p.isHiddenInSmoke()).Append('\n');
         }
         foreach (EvilGard g in m.gards)
         {
@@ -247,6 +248,7 @@ public static class Host
                 s.Append("char ").Append(i).Append(h == m.m_currentHumain ? "*" : "").Append(' ').Append(P(h.transform.position))
                     .Append(" tasks=").Append(list == null ? 0 : list.Count).Append(" crouching=").Append(h.isCrouching).Append('\n');
             }
+            if (m.m_Camera) s.Append("camera ").Append(P(m.m_Camera.transform.position)).Append('\n');
             // Construction tiles sit directly under the map maker.
             MapMakerWFC map = m.mapMakerWFC;
             if (map)

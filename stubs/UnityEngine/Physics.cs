@@ -327,7 +327,9 @@ namespace UnityEngine
             var triggers = new List<Collider>();
             foreach (var c in colliders)
             {
-                if (!c.Live) continue;
+                // A collider joins the trigger pass once its object's scripts have started, as in
+                // Unity, where the physics step after an Instantiate comes after the new Start calls.
+                if (!c.Live || c.gameObject.components.Exists(x => x is MonoBehaviour mb && mb.awoken && !mb.started && mb.enabled)) continue;
                 if (c.isTrigger) triggers.Add(c);
                 if (c.GetComponent<CharacterController>() is not null || c.GetComponent<Rigidbody>() is not null) bodies.Add(c);
             }

@@ -1,0 +1,306 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static S;
+using GS = EvilGard.GuardState;
+using OT = GameControler.ObjectiveType;
+
+/// <summary>
+/// The rules, branches and error paths the jobs rest on, and the slips mended in issue 6.
+/// </summary>
+public class RulesTests
+{
+    static LaserGateOpener Gate(int i) => Spawned<LaserGateOpener>()[i];
+
+    [Fact]
+    public void Objectives_EachTypeHoldsOnlyWhenItsCountIsMet()
+    {
+        Load(Floor(1, 1, 0, 0));
+        bool Holds(OT type, int count, int inGoal)
+        {
+            Wfc.mapObjectives = new List<Objective> { Obj(type, count) };
+            return C.mapOjectiveResults(inGoal);
+        }
+        Assert.True(Holds(OT.ReachTheGoal, 1, 0));
+        Assert.True(Holds(OT.NoDetection, 1, 1));
+        Assert.True(Holds(OT.NoKill, 1, 1));
+        Assert.False(Holds(OT.KillAtLeast, 2, 1));
+        Assert.False(Holds(OT.AtLeastPlayerSurvive, 2, 1));
+        Assert.True(Holds(OT.AtLeastPlayerSurvive, 2, 2));
+        Assert.False(Holds(OT.AtLeastBodyDroped, 1, 1));
+
+        C.setAlert();
+        C.guardsKilled = 2;
+        C.addBodyToGoal();
+        Host.Frames(1);
+        Assert.True(C.alertedOnce);
+        Assert.False(Holds(OT.NoDetection, 1, 1));
+        Assert.False(Holds(OT.NoKill, 1, 1));
+        Assert.True(Holds(OT.KillAtLeast, 2, 1));
+        Assert.True(Holds(OT.AtLeastBodyDroped, 1, 1));
+
+        // Win needs a living player in the goal; one player entered twice counts once.
+        Wfc.mapObjectives = new List<Objective> { Obj(OT.AtLeastPlayerSurvive, 2) };
+        Assert.False(C.playersReachedGoal());
+        M.addPalyerToGoal(P());
+        M.addPalyerToGoal(P());
+        Assert.False(C.playersReachedGoal());
+        Wfc.mapObjectives.Clear();
+        Assert.True(C.playersReachedGoal());
+        P().isDead = true;
+        Assert.False(C.playersReachedGoal());
+    }
+
+    [Fact]
+    public void Weapons_NoRoundsCantBeUsedOrSelected_HandsAndKnifeNeverRunOut()
+    {
+        MapStruct m = Floor(3, 3, 1, 1);
+        m.weaponsPickup.Add(I(1, 1, 1, (int)PickupType.riffle));
+        m.weaponsPickup.Add(I(1, 1, 1, (int)PickupType.knife));
+        Load(m);
+        inputPlayer input = P().input;
+
+        Run("Shoot", "wait 30");
+        Assert.Equal(1, P().CurrentWeaponBulletCount());
+        Run("Next", "Shoot", "wait 120");
+        Assert.Equal(Player.WeaponType.Knife, P().currentWeapon);
+        Assert.Equal(3, P().CurrentWeaponBulletCount());
+
+        Run("Next");
+        for (int i = 0; i < 3; i++) Run("Shoot", "wait 50");
+        Assert.Equal(0, P().CurrentWeaponBulletCount());
+        input.rifleOneShot.Stop();
+        Run("Shoot");
+        Assert.Equal(inputPlayer.PlayerState.Normal, input.state);
+        Assert.False(input.rifleOneShot.isPlaying);
+
+        Run("Next");
+        Assert.Equal(Player.WeaponType.None, P().currentWeapon);
+        Run("Next", "Next");
+        Assert.Equal(Player.WeaponType.None, P().currentWeapon);
+    }
+
+    [Fact]
+    public void Melee_OnlyFromBehind_KnifeKills_SleepGunSleeps60s()
+    {
+        MapStruct m = Floor(6, 4, 1, 1, 3, 1, 5, 1);
+        m.weaponsPickup.Add(I(1, 1, 1, (int)PickupType.knife));
+        m.weaponsPickup.Add(I(3, 1, 1, (int)PickupType.knife));
+        m.weaponsPickup.Add(I(5, 1, 1, (int)PickupType.gun));
+        Guard(m, 1, 1.8f, 180);
+        Guard(m, 3, 1.8f, 0);
+        Guard(m, 5, 2.5f, 0);
+        Load(m);
+
+        // The Next key turns every player to its next weapon: knife, knife, sleep gun.
+        Run("Next", "Shoot");
+        Assert.NotEqual(GS.Dead, G(0).guardState);
+        Assert.NotEqual(inputPlayer.PlayerState.RifleFire, P(0).input.state);
+
+        Run("click switchToWhitePlayer", "Shoot");
+        Assert.Equal(GS.Dead, G(1).guardState);
+        Assert.Equal(1, C.guardsKilled);
+
+        Run("click switchToBluePlayer", "Shoot", "wait 30");
+        Assert.Equal(GS.Sleep, G(2).guardState);
+        Assert.Equal(2, P(2).CurrentWeaponBulletCount());
+        Assert.Equal("ZzZz 59", G(2).bubbleCurrentText);
+        Assert.Equal(1, C.guardsKilled);
+    }
+
+    [Fact]
+    public void GunPointInAGate_WhiteGuardOpensOneTimeInThreeElseRefuses_OtherColourJustStops()
+    {
+        LaserGateOpener Setup(LaserSoldiersColor guard)
+        {
+            MapStruct m = Floor(4, 5, 2, 2);
+            m.laserWalls.Add(I(0, 1, 3, 90, (int)LaserSoldiersColor.Blue, 1));
+            Guard(m, 2, 3.3f, 0, guard);
+            Load(m);
+            Assert.Equal(Gate(0), G().laserGateOpener);
+            Assert.Equal(G(), P().input.gunPointGuard);
+            return Gate(0);
+        }
+
+        LaserGateOpener gate = Setup(LaserSoldiersColor.White);
+        bool opened = false, refused = false, saidNo = false;
+        for (int i = 0; i < 30 && !(opened && refused); i++)
+        {
+            Run("click btnStopClicked", "wait 1");
+            if (P().input.firstGuardSayNo) refused = true; else opened = true;
+        }
+        Assert.True(opened && refused);
+        // Its queued answers play out: "No" for the refusals, the lasers off for the yes.
+        Assert.True(Until(() => (saidNo |= G().bubbleCurrentText == "No") && gate.middle.MaxLength < 0.1f, 10f));
+        Assert.NotEqual(GS.HoldedGunPointStop, G().guardState);
+
+        gate = Setup(LaserSoldiersColor.Green);
+        Run("click btnStopClicked", "wait 70");
+        Assert.True(P().input.StopAudio.isPlaying);
+        Assert.False(P().input.firstGuardSayNo);
+        Assert.Equal(GS.HoldedGunPointStop, G().guardState);
+        Assert.Equal(gate.maxRange, gate.middle.MaxLength);
+    }
+
+    [Fact]
+    public void LaserGate_OwnColourGuardOpensFor3_5s_OtherColourBlocked_AlarmForcesOn()
+    {
+        MapStruct m = Floor(10, 9);
+        Remote(m);
+        m.laserWalls.Add(I(0, 1, 2, 90, (int)LaserSoldiersColor.Green, 1));
+        m.laserWalls.Add(I(9, 1, 2, 270, (int)LaserSoldiersColor.Green, 1));
+        Guard(m, 2, 0, 0, LaserSoldiersColor.Green, "a", false, 2, 0.5f, 7);
+        Guard(m, 7, 0, 0, LaserSoldiersColor.Orange, "b", false, 7, 0.5f, 7);
+        Load(m);
+        LaserGateOpener own = Gate(0), other = Gate(1);
+
+        Wait(3f);
+        Assert.Equal(0.05f, own.middle.MaxLength);
+        Assert.Equal(other.maxRange, other.middle.MaxLength);
+        Wait(3f);
+        Assert.Equal(0.05f, own.middle.MaxLength);
+        Assert.True(G(0).transform.position.z > 5f);
+        Assert.True(G(1).transform.position.z < 2f);
+        Wait(1.5f);
+        Assert.Equal(own.maxRange, own.middle.MaxLength);
+
+        Assert.True(Until(() => own.middle.MaxLength < 0.1f, 2f));
+        Assert.NotNull(G(0).laserGateOpener);
+        C.setAlert();
+        Host.Frames(2);
+        Assert.Equal(own.maxRange, own.middle.MaxLength);
+        Assert.Equal(other.maxRange, other.middle.MaxLength);
+    }
+
+    [Fact]
+    public void Issue6_QuarterTurnedGates_90And270_GetTheirBoxesAlongTheBeam()
+    {
+        MapStruct m = new MapStruct();
+        Remote(m);
+        m.laserWalls.Add(I(0, 1, 0, 90, 0, 1));
+        m.laserWalls.Add(I(0, 1, 5, 270, 0, 1));
+        Load(m);
+        foreach (LaserGateOpener gate in new[] { Gate(0), Gate(1) })
+            foreach (Hovl_LaserV2 beam in new[] { gate.up, gate.middle, gate.down })
+            {
+                Assert.True(beam.flipColliderSizes);
+                Near(new Vector3(0.1f, 0.1f, 4), beam.collider.size, 0.01f);
+                Near(new Vector3(0.4f, 0.4f, 4), beam.colliderTrigguer.size, 0.01f);
+            }
+    }
+
+    [Fact]
+    public void Issue6_FullStickRunsWhileCanRunOrRunKey_WalksAfterTheToggle()
+    {
+        Load(Floor(3, 12, 1, 1));
+        Assert.Equal("Walk", C.RunWalkBtnText.text);
+        float z = P().transform.position.z;
+        float Moved() { float d = P().transform.position.z - z; z = P().transform.position.z; return d; }
+
+        Run("Vertical 1 30");
+        Assert.Equal(P().input.RunSpeed * 0.5f, Moved(), 1);
+        Run("click onToggleCanRun", "wait 5");
+        Assert.Equal("Run", C.RunWalkBtnText.text);
+        Run("Vertical 1 30");
+        Assert.Equal(P().input.walkSpeed * 0.5f, Moved(), 1);
+        Input.SetKey(KeyCode.LeftShift, true);
+        Run("Vertical 1 30");
+        Input.SetKey(KeyCode.LeftShift, false);
+        Assert.Equal(P().input.RunSpeed * 0.5f, Moved(), 1);
+    }
+
+    [Fact]
+    public void Patrol_BounceReversesLoopWrapsAround_NeverOffALedge()
+    {
+        MapStruct m = Floor(8, 6);
+        Remote(m);
+        Guard(m, 1, 1, 0, route: "b", routeXyz: new[] { 1, 0.5f, 3, 3, 0.5f, 3 });
+        Guard(m, 5, 1, 0, route: "l", loop: true, routeXyz: new[] { 5, 0.5f, 3, 7, 0.5f, 3 });
+        Guard(m, 3, 5, 0, route: "e", routeXyz: new[] { 3, 0.5f, 9 });
+        Load(m);
+        var order = new[] { new List<int>(), new List<int>() };
+        Until(() =>
+        {
+            for (int i = 0; i < 2; i++)
+                if (order[i].Count == 0 || order[i].Last() != G(i).currentIndex) order[i].Add(G(i).currentIndex);
+            return order.All(o => o.Count >= 4);
+        }, 12f);
+        Assert.Equal(new[] { 1, 2, 1, 0 }, order[0].Take(4));
+        Assert.Equal(new[] { 1, 2, 0, 1 }, order[1].Take(4));
+        Assert.Equal(0.5f, G(2).transform.position.y, 2);
+        Assert.InRange(G(2).transform.position.z, 5.2f, 5.5f);
+    }
+
+    [Fact]
+    public void GuardThatLosesSight_StaysOnTheHunt_BackToPatrol15sAfterTheLastSighting()
+    {
+        // An upper deck (top 3.5) the player drops off, out of the guard's sight, to a lower floor.
+        MapStruct m = new MapStruct();
+        for (int x = 0; x < 3; x++)
+        {
+            for (int z = 2; z < 8; z++) m.staticBLocks.Add(I(x, 3, z));
+            for (int z = 0; z < 2; z++) m.staticBLocks.Add(I(x, 0, z));
+        }
+        m.players.Add(I(1, 3, 2));
+        m.guards.Add(F(1, 3.5f, 6, 180, 0, 0));
+        m.guardsPathIds.Add("");
+        Load(m, settle: 0);
+        Host.Frames(10);
+        Assert.True(C.alert);
+
+        Run("Vertical -1 20", "wait 30");
+        Assert.True(P().transform.position.y < 2f);
+        Wait(1f);
+        Assert.False(P().isDead);
+        Assert.Equal(GS.PathingToPlayer, G().guardState);
+        Assert.True(Until(() => G().guardState != GS.PathingToPlayer, 15f));
+        Assert.Equal(GS.PathingBackToPatrol, G().guardState);
+        Assert.InRange(Time.fixedTime - G().lastTimeSawPlayer, 15f, 15.1f);
+        Assert.True(Until(() => G().guardState == GS.Patrol, 2f));
+    }
+
+    [Fact]
+    public void FindCell_RoundsToTheNearestCell_NullOutOfRange()
+    {
+        MapStruct m = Floor(1, 1, 0, 0);
+        m.staticBLocks.Add(I(4, 1, 8));
+        Load(m);
+        Assert.NotNull(Wfc.findCell(new Vector3(3.6f, 1.2f, 7.5f)));
+        Assert.NotNull(Wfc.findCell(new Vector3(4.49f, 0.5f, 8.49f)));
+        Assert.Null(Wfc.findCell(new Vector3(3.6f, 1.2f, 7.5f), false));
+        Assert.NotNull(Wfc.findCell(new Vector3(4.9f, 1.9f, 8.9f), false));
+        Assert.Null(Wfc.findCell(new Vector3(4, 1, 7.4f)));
+        foreach (Vector3 off in new[] { new Vector3(-1, 0, 0), new Vector3(0, -2, 0), new Vector3(0, 0, 500), new Vector3(0, 30, 0) })
+            Assert.Null(Wfc.findCell(off));
+    }
+
+    [Fact]
+    public void CityWFC_WaterTileChosenFromItsFourSideNeighbours()
+    {
+        Host.BuildPlanner();
+        Host.Frames(2);
+        CityWFC.CityMapConstants Code(int x, int z) => Wfc.findCell(new Vector3(x, 0, z)).currentObjCode;
+        void Place(int x, int z) => M.mouseMapClicked(new Vector3(x * 5, 0, z * 5));
+
+        // A 2 x 2 pond: each corner tile faces its two filled sides.
+        Place(2, 2);
+        Place(3, 2);
+        Place(2, 3);
+        Place(3, 3);
+        Assert.Equal(CityWFC.CityMapConstants.waterFrontRight, Code(2, 2));
+        Assert.Equal(CityWFC.CityMapConstants.waterFrontLeft, Code(3, 2));
+        Assert.Equal(CityWFC.CityMapConstants.waterBackRight, Code(2, 3));
+        Assert.Equal(CityWFC.CityMapConstants.waterBackLeft, Code(3, 3));
+
+        // A cross: the centre, filled on all four sides, is open water; an arm falls back to 0.
+        foreach (var (x, z) in new[] { (9, 10), (11, 10), (10, 9), (10, 11), (10, 10) }) Place(x, z);
+        Assert.Equal(CityWFC.CityMapConstants.waterAll, Code(10, 10));
+        Assert.Equal(CityWFC.CityMapConstants.waterBackRight, Code(9, 10));
+
+        // Beyond the map's edge counts as open.
+        Place(0, 0);
+        Place(1, 0);
+        Assert.Equal(CityWFC.CityMapConstants.waterBackRight, Code(0, 0));
+    }
+}

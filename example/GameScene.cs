@@ -35,6 +35,8 @@ public static class GameScene
         gc.volume = volume;
         gc.ColorSoldierRoot = Obj("ColorSoldierRoot", gcObj).transform;
         BuildHud(canvas, gc);
+        // The guards' speech bubbles are gathered under one container of the scene.
+        InGameManager.GetInstance().addBubbleContainer(Root("Bubbles").transform);
 
         GameObject mapObj = Root("MapMakerWFC");
         MapMakerWFC map = mapObj.AddComponent<MapMakerWFC>();

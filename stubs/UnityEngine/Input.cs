@@ -5,8 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Space = 32,
         LeftShift = 304
     }
 
@@ -34,7 +33,6 @@ namespace UnityEngine
         public static bool GetButtonDown(string buttonName) => buttons.Contains(buttonName) && !buttonsBefore.Contains(buttonName);
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !keysBefore.Contains(key);
-        public static bool GetMouseButton(int button) => mouseButtons.Contains(button);
         public static bool GetMouseButtonDown(int button) => mouseButtons.Contains(button) && !mouseButtonsBefore.Contains(button);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var value) ? value : 0f;
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);

@@ -74,7 +74,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var value) ? value : default;
         public void SetTextureScale(string name, Vector2 value) => textureScales[name] = value;
-        public Vector2 GetTextureScale(string name) => textureScales.TryGetValue(name, out var value) ? value : new Vector2(1, 1);
     }
 
     // Like Unity, reading material(s) first gives this renderer its own copies of the shared materials.
@@ -134,7 +133,6 @@ namespace UnityEngine
     {
         public Transform rootBone;
         public Transform[] bones = new Transform[0];
-        public Mesh sharedMesh;
     }
 
     public class ParticleSystem : Component

@@ -16,9 +16,7 @@ public static class GameScene
     {
         GameObject prefabs = Holder("Prefabs");
 
-        GameObject cam = Root("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
+        GameObject cam = MainCamera();
         cam.AddComponent<cameraFollow>();
         Volume volume = cam.AddComponent<Volume>();
 

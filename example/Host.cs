@@ -48,9 +48,7 @@ public static class Host
     // Scene 0: what the exit button returns to.
     static void MainMenu()
     {
-        GameObject cam = Make.Root("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
+        Make.MainCamera();
         Make.ActivateRoots();
     }
 
@@ -275,6 +273,15 @@ public static class Make
         go.SetActive(false);
         roots.Add(go);
         return go;
+    }
+
+    // The scene's camera, tagged so Camera.main finds it.
+    public static GameObject MainCamera()
+    {
+        GameObject cam = Root("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        return cam;
     }
 
     // Like a loaded scene: every root turns active once its fields are wired, so Awake sees them.

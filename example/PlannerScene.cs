@@ -11,9 +11,7 @@ public static class PlannerScene
         GameObject prefabs = Holder("Prefabs");
 
         // Looks down along the camera offset (15 up, 10 back), so the screen centre is the followed character.
-        GameObject cam = Root("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
+        GameObject cam = MainCamera();
         cam.AddComponent<InGameMainCamera>();
         cam.transform.eulerAngles = new Vector3(56.31f, 0, 0);
 

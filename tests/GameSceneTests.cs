@@ -492,11 +492,14 @@ public class GameSceneTests
         Near(new Vector3(5, 1, 0), platforms[2].transform.position);
         Assert.Equal(PlatformMoveCtr.PlatformStat.Off, platforms[2].currentStat);
 
-        // On shuttles back from the end; Off stops where it is.
+        // On shuttles back from the end; Off stops where it is; ToStart goes back and stays.
         Run("click onbtnSwitchOn", "wait 60");
         Assert.Equal(1f, platforms[0].transform.position.z, 1);
         Run("click onbtnSwitchOff", "wait 60");
         Assert.Equal(1f, platforms[1].transform.position.z, 1);
+        Run("click onbtnSwitchStart", "wait 90");
+        Assert.True(Shown(C.btnSwitchStart));
+        Near(new Vector3(4, 1, 0), platforms[1].transform.position);
     }
 
     [Fact]

@@ -261,6 +261,23 @@ public class RulesTests
     }
 
     [Fact]
+    public void GuardSight_CrouchedPlayerSeenByTheHeadOnly()
+    {
+        // A hanging block between the guard and a crouched player hides the head, not the hips.
+        MapStruct m = Floor(3, 9, 1, 1);
+        m.staticBLocks.Add(I(1, 2, 4));
+        Guard(m, 1, 8, 180);
+        Load(m, settle: 0);
+        Run("Crouch", "wait 30");
+        Assert.True(P().input.isCrouched);
+        Assert.Equal(0, G().canSeePlayetCount);
+        Assert.False(C.alert);
+
+        Object.Destroy(Wfc.findCell(new Vector3(1, 2, 4)).gObj);
+        Assert.True(Until(() => C.alert, 0.3f));
+    }
+
+    [Fact]
     public void FindCell_RoundsToTheNearestCell_NullOutOfRange()
     {
         MapStruct m = Floor(1, 1, 0, 0);

@@ -27,6 +27,7 @@ public class GameSceneTests
         Assert.Equal(270f, ramp.gObj.transform.eulerAngles.y, 1);
 
         Assert.Equal(2, M.players.Count);
+        Assert.False(C.BluePlayerBtn.activeSelf);
         Assert.Equal(new Vector3(1, 1.53f, 4), P(1).startPosition);
         EvilGard guard = G();
         Assert.Equal(LaserSoldiersColor.White, guard.soldiersColor);
@@ -67,6 +68,7 @@ public class GameSceneTests
         Add(null, 2, 1, 2, template: Wfc.dropBodyContainer);
         Add(null, 1.5f, 3, 0, 45, Wfc.cameraContainer);
         Add(null, 3, 1, 3, template: Wfc.KnifeContainer);
+        Add(null, 3, 1, 1, template: Wfc.RiffleContainer);
         EvilGard guard = Add(null, 3, 0.5f, 2, 90, Wfc.guardModel).GetComponent<EvilGard>();
         guard.soldiersColor = LaserSoldiersColor.Green;
         guard.loopPatrol = true;
@@ -79,11 +81,11 @@ public class GameSceneTests
         gate.laserColor = LaserSoldiersColor.Pink;
         gate.startStat = false;
         Add("Objectives", 0, 0, 0).AddComponent<Objectives>().objectiveList.Add(Obj(GameControler.ObjectiveType.KillAtLeast, 2));
-        PlatformMoveCtr platform = Add(null, 4, 1, 3, template: Wfc.PlatformContainer).GetComponent<PlatformMoveCtr>();
+        PlatformMoveCtr platform = Add(null, 4, 1, 3, 90, Wfc.PlatformContainer).GetComponent<PlatformMoveCtr>();
         platform.PlatformCode = 5;
         platform.currentStat = PlatformMoveCtr.PlatformStat.On;
         platform.positions = new System.Collections.Generic.List<Vector3> { new Vector3(4, 1, 3), new Vector3(4, 1, 5) };
-        Add(null, 1, 1, 3, template: Wfc.PlatformSwitchContainer).GetComponent<PlatformSwitchCtr>().switchCode = 5;
+        Add(null, 1, 1, 3, 270, Wfc.PlatformSwitchContainer).GetComponent<PlatformSwitchCtr>().switchCode = 5;
 
         // As in the editor: the hand-built level is shown, the export flag set for one frame.
         Wfc.staticMap.gameObject.SetActive(true);
@@ -103,18 +105,21 @@ public class GameSceneTests
         Assert.Equal(new[] { new Vector3(3, 0.5f, 4), new Vector3(1, 0.5f, 4) }, M.getGuardPathsFromMap("r1"));
         Assert.Equal(new Vector3(4, 1, 2), Spawned<EndGoal>().Single().transform.position);
         Assert.Equal(new Vector3(2, 1, 2), Spawned<DropGoal>().Single().transform.position);
-        Assert.Equal(new Vector3(1.5f, 3, 0), Spawned<SecurityCamera>().Single().transform.position);
-        WeaponPickup knife = Spawned<WeaponPickup>().Single();
-        Assert.Equal((PickupType.knife, new Vector3(3, 1, 3)), (knife.type, knife.transform.position));
+        Transform cam = Spawned<SecurityCamera>().Single().transform;
+        Assert.Equal((new Vector3(1.5f, 3, 0), 45f), (cam.position, System.MathF.Round(cam.eulerAngles.y)));
+        var pickups = Spawned<WeaponPickup>();
+        Assert.Equal((PickupType.knife, new Vector3(3, 1, 3)), (pickups[0].type, pickups[0].transform.position));
+        Assert.Equal(PickupType.riffle, pickups[1].type);
         LaserGateOpener loadedGate = Spawned<LaserGateOpener>().Single();
         Assert.Equal((LaserSoldiersColor.Pink, false), (loadedGate.laserColor, loadedGate.startStat));
         Assert.Equal(180f, loadedGate.transform.eulerAngles.y, 0);
         var objective = Assert.Single(Wfc.mapObjectives);
         Assert.Equal(((int)GameControler.ObjectiveType.KillAtLeast, 2), (objective.type, objective.count));
         PlatformMoveCtr loadedPlatform = Spawned<PlatformMoveCtr>().Single();
-        Assert.Equal((5, PlatformMoveCtr.PlatformStat.On), (loadedPlatform.PlatformCode, loadedPlatform.currentStat));
+        Assert.Equal((5, PlatformMoveCtr.PlatformStat.On, 90f), (loadedPlatform.PlatformCode, loadedPlatform.currentStat, System.MathF.Round(loadedPlatform.transform.eulerAngles.y)));
         Assert.Equal(platform.positions, loadedPlatform.positions);
-        Assert.Equal(5, Spawned<PlatformSwitchCtr>().Single().switchCode);
+        PlatformSwitchCtr loadedSwitch = Spawned<PlatformSwitchCtr>().Single();
+        Assert.Equal((5, 270f), (loadedSwitch.switchCode, System.MathF.Round(loadedSwitch.transform.eulerAngles.y)));
     }
 
     [Fact]
@@ -125,14 +130,17 @@ public class GameSceneTests
         Load(m);
         Vector3 other = P(1).transform.position;
 
-        Run("Vertical 1 45");
-        Assert.InRange(P().transform.position.z, 3.5f, 3.9f);
+        Run("Vertical 0.5 130");
+        Assert.InRange(P().transform.position.z, 3.4f, 3.8f);
         Near(other, P(1).transform.position);
-        // Running within 2 m: the guard hears, says hold on and turns to the sound.
+        // Walking within 2 m is not heard; running is: the guard says hold on and turns to the sound.
+        Wait(0.5f);
+        Assert.Equal(GS.Patrol, G().guardState);
+        Run("Vertical 1 5");
         Assert.True(Until(() => G().guardState == GS.PathingToPlayerBlind, 1.5f));
         Assert.True(G().HoldOn.isPlaying);
 
-        Run("click switchToWhitePlayer", "Horizontal 1 30", "wait 30");
+        Run("click switchToWhitePlayer", "Joystick 1 0 30", "wait 30");
         Assert.True(P(1).transform.position.x > 3.5f);
         Assert.True(P(1).transform.position.y < 0.5f);
     }
@@ -148,7 +156,7 @@ public class GameSceneTests
         Load(m, beforeStart: () => { ct = P().GetComponent<CharacterController>(); ct.center = new Vector3(0, 0.9f, 0); });
         inputPlayer input = P().input;
 
-        Run("Crouch", "wait 5");
+        Run("B", "wait 5");
         Assert.True(input.isCrouched);
         Assert.Equal(0.76f, ct.height);
         Near(new Vector3(0, 0.3f, 0), ct.center, 0.001f);
@@ -171,6 +179,7 @@ public class GameSceneTests
     {
         MapStruct m = Floor(3, 5, 1, 1);
         m.weaponsPickup.Add(I(1, 1, 2, (int)PickupType.riffle));
+        m.weaponsPickup.Add(I(1, 1, 2, (int)PickupType.riffle));
         m.weaponsPickup.Add(I(1, 1, 3, (int)PickupType.grenade));
         Load(m);
         var pickups = Spawned<WeaponPickup>();
@@ -182,7 +191,7 @@ public class GameSceneTests
 
         Run("Next");
         Assert.Equal(Player.WeaponType.Rifle, P().currentWeapon);
-        Assert.Equal(3, P().CurrentWeaponBulletCount());
+        Assert.Equal(6, P().CurrentWeaponBulletCount());
         Run("Next");
         Assert.Equal(Player.WeaponType.SmokeGrenad, P().currentWeapon);
         Run("click OnNextWeopenClicked");
@@ -305,7 +314,9 @@ public class GameSceneTests
         Run("Crouch");
         Assert.False(P().input.isCrouched);
 
-        Run("Vertical 1 20");
+        Input.SetAxis("Vertical", 1);
+        Host.Frames(20);
+        Assert.True(P().GetComponent<charactareAnimController>().animator.GetBool("CarryWalk"));
         Near(P().input.pickupBodyLocation.position, G().transform.position);
         Run("Vertical 1 40");
         Assert.False(G().bodyToVanish.activeSelf);
@@ -494,6 +505,7 @@ public class GameSceneTests
 
         // On shuttles back from the end; Off stops where it is; ToStart goes back and stays.
         Run("click onbtnSwitchOn", "wait 60");
+        Assert.True(Shown(C.btnSwitchOn));
         Assert.Equal(1f, platforms[0].transform.position.z, 1);
         Run("click onbtnSwitchOff", "wait 60");
         Assert.Equal(1f, platforms[1].transform.position.z, 1);
@@ -505,9 +517,10 @@ public class GameSceneTests
     [Fact]
     public void Job19_SquadHud_ButtonsPerMember_SelectionAndPassiveToggle()
     {
-        Load(Floor(3, 3, 0, 0, 1, 1, 2, 2));
-        Assert.True(C.BlackPlayerBtn.activeSelf && C.WhitePlayerBtn.activeSelf && C.BluePlayerBtn.activeSelf);
-        Assert.False(C.YellowPlayerBtn.activeSelf);
+        // Five start cells: the squad holds four.
+        Load(Floor(3, 3, 0, 0, 1, 1, 2, 2, 0, 2, 2, 0));
+        Assert.Equal(4, M.players.Count);
+        Assert.True(C.BlackPlayerBtn.activeSelf && C.WhitePlayerBtn.activeSelf && C.BluePlayerBtn.activeSelf && C.YellowPlayerBtn.activeSelf);
         Assert.Equal("Code-Black", C.playerNameText.text);
         Label(1, out var label, out var border);
         Assert.Equal("Passive", label.text);
@@ -522,7 +535,7 @@ public class GameSceneTests
         Assert.Equal(Color.red, border.color);
 
         Run("click switchToYellowPlayer", "wait 5");
-        Assert.Equal("Code-White", C.playerNameText.text);
+        Assert.Equal("Code-Yellow", C.playerNameText.text);
     }
 
     static void Label(int i, out TMPro.TextMeshProUGUI label, out UnityEngine.UI.Image border)
@@ -564,7 +577,9 @@ public class GameSceneTests
         Assert.Equal(GS.Dead, G().guardState);
         Assert.False(pickup.activeSelf);
 
+        C.setAlert();
         Run("click OnRetryClicked", "wait 2", "Next");
+        Assert.False(C.alertedOnce);
         Near(P().startPosition, P().transform.position, 0.1f);
         Assert.Equal(Player.WeaponType.None, P().currentWeapon);
         Assert.True(pickup.activeSelf);
@@ -622,6 +637,7 @@ public class GameSceneTests
         Load(Floor(3, 6, 0, 0, 2, 5));
         Transform cam = M.camera_follow.transform;
         Near(P(0).transform.position + M.camera_follow.offset, cam.position);
+        Assert.True(Vector3.Angle(P(0).transform.position - cam.position, cam.forward) < 1f);
         Run("click switchToWhitePlayer", "wait 1");
         Near(P(1).transform.position + M.camera_follow.offset, cam.position);
 

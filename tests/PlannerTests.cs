@@ -37,7 +37,7 @@ public class PlannerTests
     }
 
     [Fact]
-    public void Job26_PlanAndRunOrders_WalkLookCrouchStop_ThenStand()
+    public void Job26_PlanAndRunOrders_WalkCrouchWalkLookStop_ThenStand()
     {
         Open();
         Run("click set_constructionMode False");
@@ -45,22 +45,32 @@ public class PlannerTests
         Click(h.transform.position + new Vector3(0, 0.9f, 0));
         Assert.Same(h, M.m_currentHumain);
 
-        Vector3 dest = new Vector3(57, 0, 58), look = new Vector3(62, 0, 58);
+        Vector3 dest = new Vector3(57, 0, 58), look = new Vector3(62, 0, 58), dest2 = new Vector3(55, 0, 61);
         Click(dest);
         Assert.True(h.lineRender.positionCount > 1);
         Near(dest, h.lineRender.GetPosition(h.lineRender.positionCount - 1), 0.6f);
+        Run("click walkAction", "click CrouchAction");
+        // A further walk is routed from where the queued one ends: the drawn route never jumps.
+        Click(dest2);
+        for (int k = 1; k < h.lineRender.positionCount; k++)
+            Assert.True((h.lineRender.GetPosition(k) - h.lineRender.GetPosition(k - 1)).magnitude < 1.5f);
+        Near(dest2, h.lineRender.GetPosition(h.lineRender.positionCount - 1), 0.6f);
         Run("click walkAction");
         Click(look);
-        Run("click LookAction", "click CrouchAction", "click StopAction", "click playerExceuteUIActionToggled 1 True");
+        Run("click LookAction", "click StopAction", "click playerExceuteUIActionToggled 1 True");
 
         Run("wait 30");
         Assert.True(h.anim.GetBool("walk-rifle"));
-        Assert.True(Until(() => h.watchPointFlag, 3f));
-        Run("wait 5");
-        Near(dest, h.transform.position, 0.3f);
-        Assert.True(Vector3.Angle(look - h.transform.position, h.transform.forward) < 5f);
+        // At the first stop it crouches, then walks on crouched.
+        Assert.True(Until(() => h.anim.GetBool("walk-rifle-crouch"), 5f));
+        Near(dest, h.transform.position, 0.6f);
         Assert.True(h.isCrouching);
         Assert.False(h.anim.GetBool("walk-rifle"));
+        Assert.True(Until(() => h.watchPointFlag, 5f));
+        Run("wait 5");
+        Near(dest2, h.transform.position, 0.3f);
+        Assert.True(Vector3.Angle(look - h.transform.position, h.transform.forward) < 5f);
+        Assert.False(h.anim.GetBool("walk-rifle-crouch"));
 
         // The stop order holds for its time; then, crouched with nothing queued, it idles crouched.
         Wait(2.5f);
@@ -80,6 +90,7 @@ public class PlannerTests
         Transform eye = fov.playerToFollowViewPoint;
         Wait(3f);
         Near(new Vector3(eye.position.x, 0, eye.position.z), fov.transform.position, 0.1f);
+        Assert.Contains(fov.GetComponent<MeshFilter>().mesh.vertices, d => System.Math.Abs(d.magnitude - fov.viewDistance) < 0.01f);
 
         Vector3 middle = Quaternion.AngleAxis(fov.correctionAngle + eye.eulerAngles.y, Vector3.up) * Vector3.right;
         GameObject wall = new GameObject("Wall");
@@ -89,6 +100,7 @@ public class PlannerTests
         Run("wait 1");
         Vector3[] v = fov.GetComponent<MeshFilter>().mesh.vertices;
         Assert.Equal(fov.rayCount + 2, v.Length);
+        Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, fov.GetComponent<MeshFilter>().mesh.triangles.Take(6));
         Assert.Equal(2.75f, v[2].magnitude, 1);
         Assert.All(v.Skip(1).Take(fov.rayCount + 1), d => Assert.True(d.magnitude < 4.5f));
     }
@@ -108,6 +120,7 @@ public class PlannerTests
         Click(new Vector3(55, 0, 50));
         CellData second = Wfc.findCell(new Vector3(11, 0, 10));
         Assert.Equal(CityWFC.CityMapConstants.waterBackRight, second.currentObjCode);
+        Assert.Equal(new Vector3(55, 0, 50), second.gObj.transform.position);
         Assert.Equal(CityWFC.CityMapConstants.waterBackRight, first.currentObjCode);
         Assert.Equal("WaterBackRight(Clone)", first.gObj.name);
         Assert.True(lone == null);
@@ -118,13 +131,17 @@ public class PlannerTests
     {
         Open();
         Vector3 start = M.m_Camera.transform.position;
-        M.Ui_LeftScreenScroll = true;
-        Wait(0.5f);
-        M.Ui_LeftScreenScroll = false;
-        Near(start + new Vector3(-M.m_Camera.speed * 0.5f, 0, 0), M.m_Camera.transform.position, 0.2f);
-        M.Ui_TopScreenScroll = true;
-        Wait(0.5f);
-        M.Ui_TopScreenScroll = false;
-        Assert.Equal(start.z + M.m_Camera.speed * 0.5f, M.m_Camera.transform.position.z, 1);
+        float step = M.m_Camera.speed * 0.5f;
+        void Scroll(System.Action<bool> set, Vector3 expected)
+        {
+            set(true);
+            Wait(0.5f);
+            set(false);
+            Near(expected, M.m_Camera.transform.position, 0.2f);
+        }
+        Scroll(v => M.Ui_LeftScreenScroll = v, start + new Vector3(-step, 0, 0));
+        Scroll(v => M.Ui_TopScreenScroll = v, start + new Vector3(-step, 0, step));
+        Scroll(v => M.Ui_RightScreenScroll = v, start + new Vector3(0, 0, step));
+        Scroll(v => M.Ui_BottomScreenScroll = v, start);
     }
 }

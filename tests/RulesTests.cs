@@ -25,19 +25,20 @@ public class RulesTests
         Assert.True(Holds(OT.ReachTheGoal, 1, 0));
         Assert.True(Holds(OT.NoDetection, 1, 1));
         Assert.True(Holds(OT.NoKill, 1, 1));
-        Assert.False(Holds(OT.KillAtLeast, 2, 1));
+        Assert.False(Holds(OT.KillAtLeast, 1, 1));
         Assert.False(Holds(OT.AtLeastPlayerSurvive, 2, 1));
         Assert.True(Holds(OT.AtLeastPlayerSurvive, 2, 2));
         Assert.False(Holds(OT.AtLeastBodyDroped, 1, 1));
 
         C.setAlert();
-        C.guardsKilled = 2;
+        C.guardsKilled = 1;
         C.addBodyToGoal();
         Host.Frames(1);
         Assert.True(C.alertedOnce);
         Assert.False(Holds(OT.NoDetection, 1, 1));
         Assert.False(Holds(OT.NoKill, 1, 1));
-        Assert.True(Holds(OT.KillAtLeast, 2, 1));
+        Assert.True(Holds(OT.KillAtLeast, 1, 1));
+        Assert.False(Holds(OT.KillAtLeast, 2, 1));
         Assert.True(Holds(OT.AtLeastBodyDroped, 1, 1));
 
         // Win needs a living player in the goal; one player entered twice counts once.
@@ -93,13 +94,17 @@ public class RulesTests
         Guard(m, 5, 2.5f, 0);
         Load(m);
 
-        // The Next key turns every player to its next weapon: knife, knife, sleep gun.
+        // Bare hands and the knife need the guard's back. The Next key turns every player to its
+        // next weapon: knife, knife, sleep gun.
+        Run("Shoot");
+        Assert.NotEqual(GS.Sleep, G(0).guardState);
         Run("Next", "Shoot");
         Assert.NotEqual(GS.Dead, G(0).guardState);
         Assert.NotEqual(inputPlayer.PlayerState.RifleFire, P(0).input.state);
 
         Run("click switchToWhitePlayer", "Shoot");
         Assert.Equal(GS.Dead, G(1).guardState);
+        Assert.True(G(1).animator.GetBool("DeadKnif"));
         Assert.Equal(1, C.guardsKilled);
 
         Run("click switchToBluePlayer", "Shoot", "wait 30");
@@ -300,11 +305,11 @@ public class RulesTests
         CityWFC.CityMapConstants Code(int x, int z) => Wfc.findCell(new Vector3(x, 0, z)).currentObjCode;
         void Place(int x, int z) => M.mouseMapClicked(new Vector3(x * 5, 0, z * 5));
 
-        // A 2 x 2 pond: each corner tile faces its two filled sides.
-        Place(2, 2);
-        Place(3, 2);
+        // A 2 x 2 pond, placed back to front: each corner tile faces its two filled sides.
         Place(2, 3);
         Place(3, 3);
+        Place(2, 2);
+        Place(3, 2);
         Assert.Equal(CityWFC.CityMapConstants.waterFrontRight, Code(2, 2));
         Assert.Equal(CityWFC.CityMapConstants.waterFrontLeft, Code(3, 2));
         Assert.Equal(CityWFC.CityMapConstants.waterBackRight, Code(2, 3));

@@ -256,6 +256,8 @@ public class GameSceneTests
         Run("wait 30");
         Assert.True(G().OkiAudio.isPlaying);
         Assert.Equal(45f, G().transform.eulerAngles.y, 1);
+        Run("click btnLeftClicked", "wait 70", "click btnLeftClicked", "wait 70");
+        Assert.Equal(315f, G().transform.eulerAngles.y, 1);
 
         Run("click btnStopClicked", "wait 70");
         Assert.True(P().input.StopAudio.isPlaying);
@@ -267,7 +269,7 @@ public class GameSceneTests
         Assert.True(P().input.GoAudio.isPlaying);
         Assert.True(G().IGoAudio.isPlaying);
         Vector3 walked = G().transform.position - before;
-        Assert.True(walked.x > 0.3f && walked.z > 0.3f, $"walked {walked}");
+        Assert.True(walked.x < -0.3f && walked.z > 0.3f, $"walked {walked}");
 
         // Left alone after its last order, the guard goes to inspect where it was commanded.
         Assert.True(Until(() => G().guardState == GS.PathingToPlayerBlind, 9f));
@@ -287,7 +289,18 @@ public class GameSceneTests
         Assert.True(P().isHiddenInSmoke());
         Assert.True(Until(() => G().HoldOn.isPlaying, 1f));
         var seen = new System.Collections.Generic.HashSet<GS>();
-        Until(() => { seen.Add(G().guardState); return seen.Contains(GS.PathingBackToPatrol) && G().guardState == GS.Patrol; }, 12f);
+        var yaws = new System.Collections.Generic.HashSet<int>();
+        bool turned = false;
+        Until(() =>
+        {
+            seen.Add(G().guardState);
+            turned |= G().guardState == GS.PathingToPlayerBlind && G().transform.forward.z < -0.5f;
+            if (G().guardState == GS.InspectLocation) yaws.Add((int)G().transform.eulerAngles.y);
+            return seen.Contains(GS.PathingBackToPatrol) && G().guardState == GS.Patrol;
+        }, 12f);
+        // It turned to the call and looked around at the spot.
+        Assert.True(turned);
+        Assert.True(yaws.Count > 2);
         Assert.Subset(seen, new System.Collections.Generic.HashSet<GS> { GS.PathingToPlayerBlind, GS.InspectLocation, GS.PathingBackToPatrol, GS.Patrol });
         Assert.Equal(GS.Patrol, G().guardState);
         Near(post, G().transform.position, 0.5f);
@@ -318,6 +331,15 @@ public class GameSceneTests
         Host.Frames(20);
         Assert.True(P().GetComponent<charactareAnimController>().animator.GetBool("CarryWalk"));
         Near(P().input.pickupBodyLocation.position, G().transform.position);
+        Input.SetAxis("Vertical", 0);
+
+        // Dropped on the way it stays; taken up again, it goes into the goal.
+        Run("click onPlayerPickupDrop");
+        Assert.True(Until(() => P().input.state == inputPlayer.PlayerState.Normal, 3.5f));
+        Assert.False(G().carried);
+        Assert.True(G().bodyToVanish.activeSelf);
+        Run("click onPlayerPickupDrop");
+        Assert.True(Until(() => P().input.state == inputPlayer.PlayerState.Carry, 3.5f));
         Run("Vertical 1 40");
         Assert.False(G().bodyToVanish.activeSelf);
         Assert.Equal(1, C.bodyAddedToGoal);
@@ -327,9 +349,13 @@ public class GameSceneTests
     [Fact]
     public void Job11_Climb_OntoAOneBlockStep()
     {
-        MapStruct m = Floor(3, 4, 1, 1);
+        // The second player faces a wall two blocks high.
+        MapStruct m = Floor(3, 4, 1, 1, 0, 1);
         m.staticBLocks.Add(I(1, 1, 2));
+        m.staticBLocks.Add(I(0, 1, 2));
+        m.staticBLocks.Add(I(0, 2, 2));
         Load(m);
+        Assert.False(P(1).canClimb());
         Assert.True(P().canClimb());
         Assert.True(Panel(C.btnClimb));
 
@@ -337,6 +363,7 @@ public class GameSceneTests
         Assert.False(P().input.isClimbing);
         Assert.Equal(2.5f, P().transform.position.y, 1);
         Assert.True(P().transform.position.z > 1.2f);
+        Assert.False(P().canClimb());
     }
 
     [Fact]
@@ -353,6 +380,9 @@ public class GameSceneTests
         Assert.Equal(new Color(90f / 255f, 1f, 90f / 255f), gate.lineRendererUp.startColor);
         Wait(0.3f);
         Assert.True(lamp.isOn && lampColor().g > lampColor().r);
+        Color blink = lampColor();
+        Wait(0.25f);
+        Assert.NotEqual(blink, lampColor());
         Assert.True(Panel(C.btnLaserClose));
 
         Run("click btnLaserCloseClicked", "wait 20");
@@ -578,8 +608,11 @@ public class GameSceneTests
         Assert.False(pickup.activeSelf);
 
         C.setAlert();
+        P().recieveBullet();
+        Run("wait 1");
+        Assert.True(C.retryDialog.activeSelf);
         Run("click OnRetryClicked", "wait 2", "Next");
-        Assert.False(C.alertedOnce);
+        Assert.False(C.alertedOnce || C.retryDialog.activeSelf || P().isDead);
         Near(P().startPosition, P().transform.position, 0.1f);
         Assert.Equal(Player.WeaponType.None, P().currentWeapon);
         Assert.True(pickup.activeSelf);

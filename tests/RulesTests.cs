@@ -16,7 +16,7 @@ public class RulesTests
     [Fact]
     public void Objectives_EachTypeHoldsOnlyWhenItsCountIsMet()
     {
-        Load(Floor(1, 1, 0, 0));
+        Load(Floor(2, 1, 0, 0, 1, 0));
         bool Holds(OT type, int count, int inGoal)
         {
             Wfc.mapObjectives = new List<Objective> { Obj(type, count) };
@@ -51,6 +51,13 @@ public class RulesTests
         Assert.True(C.playersReachedGoal());
         P().isDead = true;
         Assert.False(C.playersReachedGoal());
+
+        // The mission fails only once every member is dead.
+        Host.Frames(1);
+        Assert.False(C.missionFailed.activeSelf);
+        P(1).isDead = true;
+        Host.Frames(1);
+        Assert.True(C.missionFailed.activeSelf);
     }
 
     [Fact]
@@ -112,6 +119,11 @@ public class RulesTests
         Assert.Equal(2, P(2).CurrentWeaponBulletCount());
         Assert.Equal("ZzZz 59", G(2).bubbleCurrentText);
         Assert.Equal(1, C.guardsKilled);
+
+        // The knife's victim sinks and lies flat after a moment.
+        Wait(2.5f);
+        Assert.True(G(1).transform.position.y < 0f);
+        Assert.True(Vector3.Angle(Quaternion.Euler(-101, 0, 0) * Vector3.up, G(1).DeathBodyToRotate.localRotation * Vector3.up) < 1f);
     }
 
     [Fact]
@@ -139,6 +151,12 @@ public class RulesTests
         // Its queued answers play out: "No" for the refusals, the lasers off for the yes.
         Assert.True(Until(() => (saidNo |= G().bubbleCurrentText == "No") && gate.middle.MaxLength < 0.1f, 10f));
         Assert.NotEqual(GS.HoldedGunPointStop, G().guardState);
+
+        // A guard of the gate's own colour opens it too.
+        gate = Setup(LaserSoldiersColor.Blue);
+        for (int i = 0; i < 30 && (i == 0 || P().input.firstGuardSayNo); i++) Run("click btnStopClicked", "wait 1");
+        Assert.False(P().input.firstGuardSayNo);
+        Assert.True(Until(() => gate.middle.MaxLength < 0.1f, 10f));
 
         gate = Setup(LaserSoldiersColor.Green);
         Run("click btnStopClicked", "wait 70");
@@ -263,6 +281,29 @@ public class RulesTests
         Assert.Equal(GS.PathingBackToPatrol, G().guardState);
         Assert.InRange(Time.fixedTime - G().lastTimeSawPlayer, 15f, 15.1f);
         Assert.True(Until(() => G().guardState == GS.Patrol, 2f));
+    }
+
+    [Fact]
+    public void GuardThatLosesSight_ChasesAlongAPathAroundAWall()
+    {
+        MapStruct m = Floor(6, 8, 1, 1);
+        foreach (int z in new[] { 2, 3 })
+        {
+            m.staticBLocks.Add(I(3, 1, z));
+            m.staticBLocks.Add(I(3, 2, z));
+        }
+        Guard(m, 1, 6, 180);
+        Load(m, settle: 0);
+
+        // Seen, the player runs behind the wall before the shot.
+        Input.SetAxis("Horizontal", 1);
+        Host.Frames(50);
+        Input.SetAxis("Horizontal", 0);
+        Assert.True(C.alert);
+        Assert.False(P().isDead);
+        bool ran = false;
+        Assert.True(Until(() => { ran |= G().animator.GetBool("RunAlerted"); return G().transform.position.x > 2.5f; }, 5f));
+        Assert.True(ran);
     }
 
     [Fact]

@@ -225,6 +225,8 @@ public class GameSceneTests
         MapStruct m = Floor(3, 12, 1, 1);
         m.weaponsPickup.Add(I(1, 1, 1, (int)PickupType.grenade));
         Guard(m, 1, 10, 180);
+        // A camera aimed at where the smoke lands.
+        m.cameras.Add(F(1, 3, 5.5f, 180));
         Load(m);
 
         Run("Next", "Shoot", "wait 50");

@@ -256,10 +256,29 @@ public class RulesTests
     }
 
     [Fact]
-    public void GuardThatLosesSight_StaysOnTheHunt_BackToPatrol15sAfterTheLastSighting()
+    public void GuardThatLosesSight_ChasesAlongAPath_OrStaysOnTheHunt_BackToPatrol15sAfterTheLastSighting()
     {
-        // An upper deck (top 3.5) the player drops off, out of the guard's sight, to a lower floor.
-        MapStruct m = new MapStruct();
+        MapStruct m = Floor(6, 8, 1, 1);
+        foreach (int z in new[] { 2, 3 })
+        {
+            m.staticBLocks.Add(I(3, 1, z));
+            m.staticBLocks.Add(I(3, 2, z));
+        }
+        Guard(m, 1, 6, 180);
+        Load(m, settle: 0);
+
+        // Seen, the player runs behind the wall before the shot.
+        Input.SetAxis("Horizontal", 1);
+        Host.Frames(50);
+        Input.SetAxis("Horizontal", 0);
+        Assert.True(C.alert);
+        Assert.False(P().isDead);
+        bool ran = false;
+        Assert.True(Until(() => { ran |= G().animator.GetBool("RunAlerted"); return G().transform.position.x > 2.5f; }, 5f));
+        Assert.True(ran);
+
+        // Out of reach: an upper deck (top 3.5) the player drops off, out of the guard's sight, to a lower floor.
+        m = new MapStruct();
         for (int x = 0; x < 3; x++)
         {
             for (int z = 2; z < 8; z++) m.staticBLocks.Add(I(x, 3, z));
@@ -281,29 +300,6 @@ public class RulesTests
         Assert.Equal(GS.PathingBackToPatrol, G().guardState);
         Assert.InRange(Time.fixedTime - G().lastTimeSawPlayer, 15f, 15.1f);
         Assert.True(Until(() => G().guardState == GS.Patrol, 2f));
-    }
-
-    [Fact]
-    public void GuardThatLosesSight_ChasesAlongAPathAroundAWall()
-    {
-        MapStruct m = Floor(6, 8, 1, 1);
-        foreach (int z in new[] { 2, 3 })
-        {
-            m.staticBLocks.Add(I(3, 1, z));
-            m.staticBLocks.Add(I(3, 2, z));
-        }
-        Guard(m, 1, 6, 180);
-        Load(m, settle: 0);
-
-        // Seen, the player runs behind the wall before the shot.
-        Input.SetAxis("Horizontal", 1);
-        Host.Frames(50);
-        Input.SetAxis("Horizontal", 0);
-        Assert.True(C.alert);
-        Assert.False(P().isDead);
-        bool ran = false;
-        Assert.True(Until(() => { ran |= G().animator.GetBool("RunAlerted"); return G().transform.position.x > 2.5f; }, 5f));
-        Assert.True(ran);
     }
 
     [Fact]

@@ -1,14 +1,12 @@
-using System.Collections.Generic;
 using Pathfinding;
 using UnityEngine;
 
 /// <summary>
-/// Hands path requests to the grid graph and keeps the paths whose results are being delivered.
+/// Hands path requests to the grid graph, which answers during the request.
 /// </summary>
 public class PathCalculator
 {
     private static PathCalculator m_Instance = null;
-    private List<Path> paths = new List<Path>();
 
     private PathCalculator()
     {
@@ -25,18 +23,13 @@ public class PathCalculator
 
     public void GetPath(OnPathDelegate callback, Vector3 start, Vector3 end)
     {
-        GridGraph.StartPath(start, end, p =>
-        {
-            paths.Add(p);
-            callback(p);
-            // The callback may drop its reference before calling removePath, so the delivered path
-            // is forgotten here too.
-            paths.Remove(p);
-        });
+        GridGraph.StartPath(start, end, callback);
     }
 
+    /// <summary>
+    /// Paths are delivered during GetPath and not kept, so there is nothing to release.
+    /// </summary>
     public void removePath(Path p)
     {
-        paths.Remove(p);
     }
 }

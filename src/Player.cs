@@ -146,13 +146,14 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Every living guard within range hears the player where it stands.
+    /// Every living guard within range, but except, hears the player where it stands.
     /// </summary>
-    public void attractGuard(float range)
+    public void attractGuard(float range, EvilGard except = null)
     {
         foreach (EvilGard guard in InGameManager.GetInstance().allEvilGard())
         {
-            if (guard.guardState != EvilGard.GuardState.Dead && (guard.transform.position - transform.position).magnitude <= range)
+            if (guard != except && guard.guardState != EvilGard.GuardState.Dead
+                && (guard.transform.position - transform.position).magnitude <= range)
             {
                 guard.playerCalled(transform.position);
             }
@@ -164,14 +165,7 @@ public class Player : MonoBehaviour
     /// </summary>
     public void attractGuardsExceptOne(EvilGard except)
     {
-        foreach (EvilGard guard in InGameManager.GetInstance().allEvilGard())
-        {
-            if (guard != except && guard.guardState != EvilGard.GuardState.Dead
-                && (guard.transform.position - transform.position).magnitude <= input.callGuardShootRange)
-            {
-                guard.playerCalled(transform.position);
-            }
-        }
+        attractGuard(input.callGuardShootRange, except);
     }
 
     public void callGuard()

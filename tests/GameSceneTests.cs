@@ -215,8 +215,7 @@ public class GameSceneTests
         Assert.True(Until(() => G(1).guardState == GS.PathingToPlayerBlind, 1.5f));
 
         Wait(1.5f);
-        Assert.True(G(0).transform.position.y < 0f);
-        Assert.True(Vector3.Angle(Quaternion.Euler(-101, 0, 0) * Vector3.up, G(0).DeathBodyToRotate.localRotation * Vector3.up) < 1f);
+        SunkFlat(G(0));
     }
 
     [Fact]

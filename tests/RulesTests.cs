@@ -122,8 +122,7 @@ public class RulesTests
 
         // The knife's victim sinks and lies flat after a moment.
         Wait(2.5f);
-        Assert.True(G(1).transform.position.y < 0f);
-        Assert.True(Vector3.Angle(Quaternion.Euler(-101, 0, 0) * Vector3.up, G(1).DeathBodyToRotate.localRotation * Vector3.up) < 1f);
+        SunkFlat(G(1));
     }
 
     [Fact]
@@ -268,9 +267,7 @@ public class RulesTests
         Load(m, settle: 0);
 
         // Seen, the player runs behind the wall before the shot.
-        Input.SetAxis("Horizontal", 1);
-        Host.Frames(50);
-        Input.SetAxis("Horizontal", 0);
+        Run("Horizontal 1 50");
         Assert.True(C.alert);
         Assert.False(P().isDead);
         bool ran = false;

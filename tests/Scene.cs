@@ -121,6 +121,15 @@ static class S
     public static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f) =>
         Assert.True((expected - actual).magnitude <= tolerance, $"expected {expected} got {actual}");
 
+    /// <summary>
+    /// A dead guard sunk below its floor's top, its body laid flat.
+    /// </summary>
+    public static void SunkFlat(EvilGard g)
+    {
+        Assert.True(g.transform.position.y < 0f);
+        Assert.True(Vector3.Angle(Quaternion.Euler(-101, 0, 0) * Vector3.up, g.DeathBodyToRotate.localRotation * Vector3.up) < 1f);
+    }
+
     public static bool Shown(Transform t) => t.gameObject.activeSelf;
     public static bool Panel(Transform button) => button.parent.parent.gameObject.activeSelf;
 }

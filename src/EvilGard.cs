@@ -819,6 +819,7 @@ public class EvilGard: MonoBehaviour
                 guardState = GuardState.Sleep;
                 sleepStartTime = Time.fixedTime;
                 sleepTime = 60;
+                positionBeforeFall = transform.position;
                 break;
             
             case Player.WeaponType.Rifle:
@@ -2143,8 +2144,8 @@ public class EvilGard: MonoBehaviour
 
     /// <summary>
     /// A sighting only counts after 10 consecutive frames of positive checks. Any negative frame
-    /// resets the count to zero, so brief or flickering line-of-sight contact never alerts the
-    /// guard.
+    /// resets the count to zero and restarts the second before a shot, so brief or flickering
+    /// line-of-sight contact never alerts the guard.
     /// </summary>
     private void fixPhysicsBug_CanSeePlayer()
     {
@@ -2155,6 +2156,7 @@ public class EvilGard: MonoBehaviour
         else
         {
             canSeePlayetCount = 0;
+            justSaw = false;
         }
 
         if (canSeePlayetCount < 10)

@@ -298,12 +298,12 @@ public class inputPlayer : MonoBehaviour
             }
         }
 
-        if (Input.GetButtonDown("Next"))
+        if (Input.GetButtonDown("Next") && selectedPlayer)
         {
             pl.SelectNextWeapon();
         }
 
-        if (Input.GetButtonDown("CallGuards"))
+        if (Input.GetButtonDown("CallGuards") && selectedPlayer)
         {
             pl.callGuard();
         }

@@ -101,28 +101,31 @@ public class RulesTests
         Guard(m, 5, 2.5f, 0);
         Load(m);
 
-        // Bare hands and the knife need the guard's back. The Next key turns every player to its
-        // next weapon: knife, knife, sleep gun.
+        // Bare hands and the knife need the guard's back. The Next key turns only the selected
+        // player's weapon.
         Run("Shoot");
         Assert.NotEqual(GS.Sleep, G(0).guardState);
         Run("Next", "Shoot");
         Assert.NotEqual(GS.Dead, G(0).guardState);
         Assert.NotEqual(inputPlayer.PlayerState.RifleFire, P(0).input.state);
+        Assert.Equal(Player.WeaponType.None, P(1).currentWeapon);
 
-        Run("click switchToWhitePlayer", "Shoot");
+        Run("click switchToWhitePlayer", "Next", "Shoot");
         Assert.Equal(GS.Dead, G(1).guardState);
         Assert.True(G(1).animator.GetBool("DeadKnif"));
         Assert.Equal(1, C.guardsKilled);
 
-        Run("click switchToBluePlayer", "Shoot", "wait 30");
+        Run("click switchToBluePlayer", "Next", "Shoot", "wait 30");
         Assert.Equal(GS.Sleep, G(2).guardState);
         Assert.Equal(2, P(2).CurrentWeaponBulletCount());
         Assert.Equal("ZzZz 59", G(2).bubbleCurrentText);
         Assert.Equal(1, C.guardsKilled);
 
-        // The knife's victim sinks and lies flat after a moment.
+        // The knife's victim sinks and lies flat after a moment; the sleeper wakes where it fell.
         Wait(2.5f);
         SunkFlat(G(1));
+        Assert.True(Until(() => G(2).guardState != GS.Sleep, 60));
+        Near(new Vector3(5, 0.6f, 2.5f), G(2).transform.position);
     }
 
     [Fact]
@@ -230,6 +233,35 @@ public class RulesTests
         Run("Vertical 1 30");
         Input.SetKey(KeyCode.LeftShift, false);
         Assert.Equal(P().input.RunSpeed * 0.5f, Moved(), 1);
+    }
+
+    [Fact]
+    public void Issue11_CallGuardsCallsAroundTheSelectedPlayerOnly()
+    {
+        // The guard stands 10 m from the selected player and 5 m from the other.
+        MapStruct m = Floor(12, 3, 1, 1, 6, 1);
+        Guard(m, 11, 1, 0);
+        Load(m);
+        Run("CallGuards");
+        Assert.False(Until(() => G().HoldOn.isPlaying, 1f));
+        Run("click switchToWhitePlayer", "CallGuards");
+        Assert.True(Until(() => G().HoldOn.isPlaying, 1f));
+    }
+
+    [Fact]
+    public void Issue11_EverySightingWaits1sBeforeTheShot_AlsoAfterARetry()
+    {
+        MapStruct m = Floor(4, 8, 1, 1);
+        Guard(m, 1, 6, 180);
+        Load(m, settle: 0);
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(Until(() => C.alert, 1f));
+            float alarm = Time.fixedTime;
+            Assert.True(Until(() => P().isDead, 2f));
+            Assert.InRange(Time.fixedTime - alarm, 1f, 1.5f);
+            Run("wait 120", "click OnRetryClicked", "wait 2");
+        }
     }
 
     [Fact]

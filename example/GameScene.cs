@@ -12,7 +12,7 @@ public static class GameScene
     static readonly string[] squad = { "Black", "White", "Blue", "Yellow" };
     static readonly string[] soldierColors = { "White", "Orange", "Green", "Yellow", "Blue", "Pink" };
 
-    public static void Build()
+    public static void Build(int levelToWrite)
     {
         GameObject prefabs = Holder("Prefabs");
 
@@ -40,6 +40,7 @@ public static class GameScene
         MapMakerWFC map = mapObj.AddComponent<MapMakerWFC>();
         map.isPayedGame = false;
         map.loadGenerated = true;
+        map.levelToWrite = levelToWrite;
         map.staticMapContainer = Obj("StaticMapContainer", mapObj).transform;
         map.staticMap = Obj("StaticMap", mapObj).transform;
         map.Prefabs = new GameObject[0];

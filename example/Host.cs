@@ -15,7 +15,7 @@ public static class Host
 {
     // Layers 8..14 in this order: Smoke, LaserBox, Walkable, PathJoin, PathHandle, Player, Buildable.
     public const int SmokeLayer = 8, LaserBoxLayer = 9, WalkableLayer = 10, PlayerLayer = 13, BuildableLayer = 14;
-    public const int GameSceneIndex = 1, PlannerSceneIndex = 2;
+    public const int GameSceneIndex = 1, PlannerSceneIndex = 2, LevelSceneIndex = 3;
 
     // On-screen joystick and buttons of the current scene, by command name.
     public static Joystick joystick;
@@ -23,6 +23,8 @@ public static class Host
 
     static readonly string[] heldButtons = { "Shoot", "Crouch", "Next", "CallGuards", "Jump" };
     static bool setUp;
+    // The level scene's MapMakerWFC.levelToWrite.
+    static int sceneLevel;
 
     static void SetUp()
     {
@@ -40,7 +42,8 @@ public static class Host
     {
         joystick = null;
         buttons.Clear();
-        if (index == GameSceneIndex) GameScene.Build();
+        if (index == GameSceneIndex) GameScene.Build(0);
+        else if (index == LevelSceneIndex) GameScene.Build(sceneLevel);
         else if (index == PlannerSceneIndex) PlannerScene.Build();
         else MainMenu();
     }
@@ -58,6 +61,15 @@ public static class Host
         SetUp();
         InGameManager.GetInstance().LoadMainMenue();
         InGameManager.GetInstance().loadTrainingLevel(level);
+    }
+
+    // From the main menu into a level scene: the game scene saved with its MapMakerWFC's levelToWrite.
+    public static void BuildLevel(int level)
+    {
+        SetUp();
+        InGameManager.GetInstance().LoadMainMenue();
+        sceneLevel = level;
+        Application.LoadLevel(LevelSceneIndex);
     }
 
     public static void BuildPlanner()
@@ -190,6 +202,7 @@ public static class Host
         GameControler gc = m.gameControler;
         if (gc)
         {
+            s.Append("camera ").Append(m.camera_follow.cameraDirection).Append('\n');
             s.Append("hud alert=\"").Append(gc.alertText.text).Append("\" name=\"").Append(gc.playerNameText.text)
                 .Append("\" runwalk=\"").Append(gc.RunWalkBtnText.text).Append("\" platform=\"").Append(gc.platformNumber.text)
                 .Append("\" pickup=\"").Append(gc.pickupBodyText.text).Append("\"\n");

@@ -34,7 +34,8 @@ public static class PlannerScene
 
         GameObject fieldOfView = Obj("FieldOfView", prefabs);
         fieldOfView.AddComponent<MeshFilter>();
-        fieldOfView.AddComponent<FieldOfView>();
+        // The fan's middle ray runs along the character's forward.
+        fieldOfView.AddComponent<FieldOfView>().correctionAngle = -90;
 
         GameObject loaderObj = Root("MapLoader");
         MapLoader loader = loaderObj.AddComponent<MapLoader>();

@@ -9,6 +9,10 @@ public static class Program
         {
             Host.BuildPlanner();
         }
+        else if (args.Length > 1 && args[0] == "level")
+        {
+            Host.BuildLevel(int.Parse(args[1]));
+        }
         else
         {
             Host.BuildGame(args.Length > 1 ? int.Parse(args[1]) : 1);

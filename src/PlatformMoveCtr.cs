@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Moving platform driven by its switches through currentStat; positions are world points and
-/// only the first and last are travelled between.
+/// Moving platform driven by its switches through currentStat; positions are world points
+/// travelled through in order. On goes back and forth between the first and last point,
+/// ToStart and ToEnd stop at theirs, Off stays.
 /// </summary>
 public class PlatformMoveCtr : MonoBehaviour
 {
@@ -20,6 +21,7 @@ public class PlatformMoveCtr : MonoBehaviour
     public List<Vector3> positions = new List<Vector3>();
     public float speed = 1f;
     private bool goingToEnd = true;
+    private int nextPoint = 0;
 
     void Awake()
     {
@@ -37,21 +39,33 @@ public class PlatformMoveCtr : MonoBehaviour
         {
             return;
         }
-        if (currentStat == PlatformStat.ToStart)
-        {
-            goingToEnd = false;
-        }
-        else if (currentStat == PlatformStat.ToEnd)
-        {
-            goingToEnd = true;
-        }
-
-        Vector3 target = goingToEnd ? positions[positions.Count - 1] : positions[0];
-        transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
-        // Only On turns back at an end; ToStart and ToEnd stay there.
-        if (transform.position == target && currentStat == PlatformStat.On)
+        // Turning back heads first for the point it came from.
+        if ((currentStat == PlatformStat.ToStart && goingToEnd) || (currentStat == PlatformStat.ToEnd && !goingToEnd))
         {
             goingToEnd = !goingToEnd;
+            nextPoint += goingToEnd ? 1 : -1;
+        }
+
+        int last = positions.Count - 1;
+        if (nextPoint < 0)
+        {
+            nextPoint = 0;
+        }
+        else if (nextPoint > last)
+        {
+            nextPoint = last;
+        }
+
+        Vector3 target = positions[nextPoint];
+        transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
+        if (transform.position == target)
+        {
+            // Only On turns back at an end; ToStart and ToEnd stay there.
+            if (currentStat == PlatformStat.On && nextPoint == (goingToEnd ? last : 0))
+            {
+                goingToEnd = !goingToEnd;
+            }
+            nextPoint += goingToEnd ? 1 : -1;
         }
     }
 }

@@ -4,7 +4,8 @@ using Pathfinding;
 
 /// <summary>
 /// Walks the humain along the route from source to destPoint. The route is asked for at creation;
-/// reached points are removed from patrolWayPoints, so the drawn route shrinks as it walks.
+/// reached points are removed from patrolWayPoints. Humain redraws the route when a walk is added
+/// or ends, not at each reached point.
 /// </summary>
 public class WalkTask : Task
 {

@@ -519,7 +519,7 @@ public class GameSceneTests
         foreach (int[] p in new[] { new[] { 3, 3 }, new[] { 4, 3 }, new[] { 5, 4 } })
         {
             m.platforms.Add(I(p[0], 1, 0, 0, p[1], (int)PlatformMoveCtr.PlatformStat.Off));
-            m.mapPlatformPaths.Add(Path("", p[0], 1, 0, p[0], 1, 2));
+            m.mapPlatformPaths.Add(Path("", p[0], 1, 0, p[0], 1, 1, p[0] + 1, 1, 1));
         }
         Load(m);
         var platforms = Spawned<PlatformMoveCtr>();
@@ -527,22 +527,31 @@ public class GameSceneTests
         Assert.Equal("Platform: 3", C.platformNumber.text);
         Assert.True(Shown(C.btnSwitchOff) && !Shown(C.btnSwitchEnd));
 
-        Run("click onbtnSwitchEnd", "wait 150");
+        // The platforms pass through the middle point of their paths.
+        Run("click onbtnSwitchEnd", "wait 59");
+        Near(new Vector3(3, 1, 1), platforms[0].transform.position);
+        Run("wait 90");
         Assert.True(Shown(C.btnSwitchEnd) && !Shown(C.btnSwitchOff));
-        Near(new Vector3(3, 1, 2), platforms[0].transform.position);
-        Near(new Vector3(4, 1, 2), platforms[1].transform.position);
+        Near(new Vector3(4, 1, 1), platforms[0].transform.position);
+        Near(new Vector3(5, 1, 1), platforms[1].transform.position);
         Near(new Vector3(5, 1, 0), platforms[2].transform.position);
         Assert.Equal(PlatformMoveCtr.PlatformStat.Off, platforms[2].currentStat);
 
-        // On shuttles back from the end; Off stops where it is; ToStart goes back and stays.
-        Run("click onbtnSwitchOn", "wait 60");
+        // On shuttles back from the end; Off stops where it is; ToStart goes back along the
+        // points and stays.
+        Run("click onbtnSwitchOn", "wait 29");
         Assert.True(Shown(C.btnSwitchOn));
-        Assert.Equal(1f, platforms[0].transform.position.z, 1);
-        Run("click onbtnSwitchOff", "wait 60");
-        Assert.Equal(1f, platforms[1].transform.position.z, 1);
-        Run("click onbtnSwitchStart", "wait 90");
+        Near(new Vector3(3.5f, 1, 1), platforms[0].transform.position);
+        Run("click onbtnSwitchOff", "wait 59");
+        Near(new Vector3(4.5f, 1, 1), platforms[1].transform.position);
+        Run("click onbtnSwitchStart", "wait 59");
         Assert.True(Shown(C.btnSwitchStart));
+        Near(new Vector3(4, 1, 0.5f), platforms[1].transform.position, 0.1f);
+        Run("wait 60");
         Near(new Vector3(4, 1, 0), platforms[1].transform.position);
+        // Turned back midway, a platform heads at once for the point it came from.
+        Run("click onbtnSwitchEnd", "wait 29", "click onbtnSwitchStart", "wait 29");
+        Near(new Vector3(4, 1, 0), platforms[1].transform.position, 0.1f);
     }
 
     [Fact]
@@ -675,17 +684,17 @@ public class GameSceneTests
         Run("click switchToWhitePlayer", "wait 1");
         Near(P(1).transform.position + M.camera_follow.offset, cam.position);
 
-        // Level 7 outside training: the camera faces left and the stick turns with it.
-        Write(Floor(3, 3, 1, 1), 7);
-        M.LoadMainMenue();
-        Application.LoadLevel(1);
-        GameObject.AllLive.Single(o => o.GetComponent<MapMakerWFC>()).GetComponent<MapMakerWFC>().levelToWrite = 7;
+        // The level scene of level 7, outside training: no tutorial, the camera faces left and the
+        // stick turns with it.
+        Host.BuildLevel(7);
         Assert.True(Until(() => M.gameStarted(), 0.2f));
         Assert.Equal(CameraDirectionType.left, M.camera_follow.cameraDirection);
         Run("wait 5");
+        Assert.DoesNotContain(C.tutorialLevelTopLevel.Cast<Transform>(), Shown);
         Near(P().transform.position + new Vector3(6, 8, 0), M.camera_follow.transform.position);
+        Vector3 start = P().transform.position;
         Run("Vertical 1 10");
-        Assert.True(P().transform.position.x < 0.6f);
-        Assert.Equal(1f, P().transform.position.z, 2);
+        Assert.True(P().transform.position.x < start.x - 0.3f);
+        Assert.Equal(start.z, P().transform.position.z, 2);
     }
 }

@@ -92,7 +92,8 @@ public class PlannerTests
         Near(new Vector3(eye.position.x, 0, eye.position.z), fov.transform.position, 0.1f);
         Assert.Contains(fov.GetComponent<MeshFilter>().mesh.vertices, d => System.Math.Abs(d.magnitude - fov.viewDistance) < 0.01f);
 
-        Vector3 middle = Quaternion.AngleAxis(fov.correctionAngle + eye.eulerAngles.y, Vector3.up) * Vector3.right;
+        // A wall 3 m ahead of the character cuts the middle ray.
+        Vector3 middle = new Vector3(eye.forward.x, 0, eye.forward.z).normalized;
         GameObject wall = new GameObject("Wall");
         wall.AddComponent<BoxCollider>().size = new Vector3(30, 10, 0.5f);
         wall.transform.position = eye.position + middle * 3;

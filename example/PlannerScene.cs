@@ -34,8 +34,7 @@ public static class PlannerScene
 
         GameObject fieldOfView = Obj("FieldOfView", prefabs);
         fieldOfView.AddComponent<MeshFilter>();
-        // The fan's middle ray runs along the character's forward.
-        fieldOfView.AddComponent<FieldOfView>().correctionAngle = -90;
+        fieldOfView.AddComponent<FieldOfView>();
 
         GameObject loaderObj = Root("MapLoader");
         MapLoader loader = loaderObj.AddComponent<MapLoader>();

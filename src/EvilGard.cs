@@ -353,6 +353,9 @@ public class EvilGard: MonoBehaviour
         oldState = guardState;
         guardState = GuardState.Sleep;
         effectiveHitTimer = appHitTimer;
+        sleepStartTime = Time.fixedTime;
+        sleepTime = effectiveHitTimer;
+        positionBeforeFall = transform.position;
     }
     public void BoxHit(bool die)
     {
@@ -361,6 +364,9 @@ public class EvilGard: MonoBehaviour
         oldState = guardState;
         guardState = GuardState.Sleep;
         effectiveHitTimer = appHitTimer;
+        sleepStartTime = Time.fixedTime;
+        sleepTime = effectiveHitTimer;
+        positionBeforeFall = transform.position;
     }
 
     private Chatbubble3D chatbubble3DComponant;
@@ -398,10 +404,7 @@ public class EvilGard: MonoBehaviour
             chatbubble3D.transform.position = bubbleLocation.position;
         }
 
-        if (!haveExclmationMark)
-        {
-            chatbubble3DComponant.enableMark(haveExclmationMark);
-        }
+        chatbubble3DComponant.enableMark(haveExclmationMark);
     }
     
     private bool isAppleHit = false;
@@ -1636,7 +1639,7 @@ public class EvilGard: MonoBehaviour
             waitTimeStart = Time.fixedTimeAsDouble;
 
             // The index advances by incDec. Non-looping routes bounce: at the end the index
-            // becomes Count-2 going backwards, and at -1 it becomes 0 going forwards. For a
+            // becomes Count-2 going backwards, and at -1 it becomes 1 going forwards. For a
             // 3-point route the order is 0,1,2,1,0,1…
             currentIndex += incDec;
             if (currentIndex == paths.Count)
@@ -1656,7 +1659,7 @@ public class EvilGard: MonoBehaviour
 
             if (currentIndex == -1)
             {
-                currentIndex = 0;
+                currentIndex = 1;
                 incDec = 1;
             }
 
@@ -2018,6 +2021,7 @@ public class EvilGard: MonoBehaviour
                 && guardState != GuardState.HoldedGunPointWalk 
                 && guardState != GuardState.PathingToPlayerBlind
                 && guardState != GuardState.InspectLocation
+                && guardState != GuardState.PathingBackToPatrol
                 )
             {
                 // An alerted guard keeps chasing for 15 s after the last sighting. After that, any
@@ -2453,7 +2457,7 @@ public class EvilGard: MonoBehaviour
 
         bubbleCurrentText = "";
 
-        AimWeapon.gameObject.SetActive(true);
+        AimWeapon.gameObject.SetActive(false);
         RestWeapon.gameObject.SetActive(true);
         
         // Reset is raised so the animator leaves any death or carry pose before idle is played.

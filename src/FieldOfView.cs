@@ -8,7 +8,7 @@ public class FieldOfView : MonoBehaviour
 {
     public Transform playerToFollowViewPoint;
     public float fov = 90;
-    public float correctionAngle = 90;
+    public float correctionAngle = -90;
     public int rayCount = 2;
     public float viewDistance = 15;
     public Vector3 meshOrigin = Vector3.zero;

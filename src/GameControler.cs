@@ -273,7 +273,7 @@ public class GameControler : MonoBehaviour
         // Alerts expire alertMaxTime seconds after setAlert, measured in fixed time.
         if (Time.fixedTime - alertStartTime > alertMaxTime)
         {
-            remaining = (alertMaxTime) - Time.fixedTime - alertStartTime;
+            remaining = (alertMaxTime) - (Time.fixedTime - alertStartTime);
 
             alert = false;
         }
@@ -342,8 +342,10 @@ public class GameControler : MonoBehaviour
 
     void doAllert()
     {
-        // Runs at most once per 0.05 s of fixed time.
-        if (Time.fixedTime - lastUpdateblinkScreen > .05f)
+        // Runs at most once per 0.05 s of fixed time, and advances by the time since the last
+        // step.
+        float elapsed = Time.fixedTime - lastUpdateblinkScreen;
+        if (elapsed > .05f)
             lastUpdateblinkScreen = Time.fixedTime;
         else
             return;
@@ -356,7 +358,7 @@ public class GameControler : MonoBehaviour
 
         if (increasing)
         {
-            currentValue += variationSpeed * Time.deltaTime;
+            currentValue += variationSpeed * elapsed;
             if (currentValue >= maxValue)
             {
                 currentValue = maxValue;
@@ -365,7 +367,7 @@ public class GameControler : MonoBehaviour
         }
         else
         {
-            currentValue -= variationSpeed * Time.deltaTime;
+            currentValue -= variationSpeed * elapsed;
             if (currentValue <= minValue)
             {
                 currentValue = minValue;
@@ -740,9 +742,11 @@ public class GameControler : MonoBehaviour
         }
 
 
-        // The pulse advances at most once per 0.05 s; lastUpdateblinkScreen is also written by
+        // The pulse advances at most once per 0.05 s, by the time since its last step, so its
+        // speed does not depend on the frame rate; lastUpdateblinkScreen is also written by
         // doAllert.
-        if (Time.fixedTime - lastUpdateblinkScreen > .05f)
+        float elapsed = Time.fixedTime - lastUpdateblinkScreen;
+        if (elapsed > .05f)
             lastUpdateblinkScreen = Time.fixedTime;
         else
             return;
@@ -752,7 +756,7 @@ public class GameControler : MonoBehaviour
 
         if (increasing)
         {
-            currentValue += variationSpeed * Time.deltaTime;
+            currentValue += variationSpeed * elapsed;
             if (currentValue >= maxValue)
             {
                 currentValue = maxValue;
@@ -761,7 +765,7 @@ public class GameControler : MonoBehaviour
         }
         else
         {
-            currentValue -= variationSpeed * Time.deltaTime;
+            currentValue -= variationSpeed * elapsed;
             if (currentValue <= minValue)
             {
                 currentValue = minValue;

@@ -167,14 +167,13 @@ public class Hovl_LaserV2 : MonoBehaviour
             float absX = Mathf.Abs(transform.position.x - point.x);
             float absY = Mathf.Abs(transform.position.y - point.y);
             float absZ = Mathf.Abs(transform.position.z - point.z);
-            // The test uses boxMinSize but substitutes boxTrigguerMinSize, so lengths between the
-            // two values keep their raw value.
-            if (absX < boxMinSize)
+            // Sizes below boxTrigguerMinSize are raised to it.
+            if (absX < boxTrigguerMinSize)
             {
                 absX = boxTrigguerMinSize;
             }
 
-            if (absZ < boxMinSize )
+            if (absZ < boxTrigguerMinSize )
             {
                 absZ = boxTrigguerMinSize;
             }

@@ -204,7 +204,8 @@ public class Humain : MonoBehaviour
                 }
                 return;
             }            
-        }else if (this.isCrouching)
+        }
+        if (this.isCrouching)
         {
             if (!this.lastAnimationString.Equals("idle-rifle-crouch"))
             {

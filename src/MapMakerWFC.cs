@@ -130,15 +130,27 @@ public class MapMakerWFC : MonoBehaviour
             {
                 xI++;
             }
+            else if (xF - xI < -0.5f)
+            {
+                xI--;
+            }
 
             if (yF - yI >= 0.5f)
             {
                 yI++;
             }
+            else if (yF - yI < -0.5f)
+            {
+                yI--;
+            }
 
             if (zF - zI >= 0.5f)
             {
                 zI++;
+            }
+            else if (zF - zI < -0.5f)
+            {
+                zI--;
             }
         }
 
@@ -478,6 +490,8 @@ public class MapMakerWFC : MonoBehaviour
         if (loadGenerated)
         {
             loadGenerated = false;
+            mapLoaded = false;
+            readyToMarkLoaded = false;
             StartCoroutine(androidLoadMap());
         }
         // mapLoaded becomes true at the end of continueLoadingMap, so the build runs once per
@@ -1081,11 +1095,10 @@ public class MapMakerWFC : MonoBehaviour
         // The x-facing sides are judged by their z neighbours and by the cells above and below.
         GameObject obj1;
         bool upOpen = true;
-        // Reading y+1 on the top layer would go past maxY. The catch logs it and leaves upOpen
-        // true.
+        // On the top layer there is no cell above, so upOpen is false.
         try
         {
-            if (z + 1 >= maxZ || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
+            if (y + 1 >= maxY || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
             {
                 upOpen = false;
             }
@@ -1200,7 +1213,7 @@ public class MapMakerWFC : MonoBehaviour
 
         GameObject obj2;
         bool upOpen2 = true;
-        if (z + 1 >= maxZ || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
+        if (y + 1 >= maxY || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
         {
             upOpen2 = false;
         }
@@ -1321,7 +1334,7 @@ public class MapMakerWFC : MonoBehaviour
             downOpen4 = false;
         }
         bool leftOpen4 = true;
-        if (z + 1 >= maxZ || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
+        if (y + 1 >= maxY || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
         {
             leftOpen4 = false;
         }
@@ -1430,7 +1443,7 @@ public class MapMakerWFC : MonoBehaviour
             downOpen1 = false;
         }
         bool leftOpen3 = true;
-        if (z + 1 >= maxZ || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
+        if (y + 1 >= maxY || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
         {
             leftOpen3 = false;
         }

@@ -88,9 +88,8 @@ public class SecurityCamera : MonoBehaviour
 
         for (int i = 0; i < rayCount; i++)
         {
-            // rayCount of 1 divides by zero here, giving NaN and no usable offset; at least 2 rays
-            // are needed for a spread.
-            float t = (float)i / (rayCount - 1);
+            // A single ray points straight ahead.
+            float t = rayCount > 1 ? (float)i / (rayCount - 1) : 0.5f;
             float offsetAngle = Mathf.Lerp(-coneAngle / 2f, coneAngle / 2f, t);
 
             Quaternion localOffset = Quaternion.AngleAxis(offsetAngle, rotation * Vector3.up);

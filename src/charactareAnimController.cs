@@ -224,10 +224,11 @@ public class charactareAnimController : MonoBehaviour
         }
         
         // A crouch toggle clears every bool, so stance changes always start from a clean animator
-        // state.
+        // state, and the current animation is set again.
         if (prevCrouchValue != input.isCrouched) {
             prevCrouchValue = input.isCrouched;
             goToIdle();
+            lastAnimation = "";
         }
         //if animation has not change, stop here
         if (lastAnimation == nextAnimation) { return; }

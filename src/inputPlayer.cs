@@ -1420,6 +1420,8 @@ public class inputPlayer : MonoBehaviour
         platformMoveCtr = null;
         laserCloser = null;
         btnCloseLaser = false;
+        state = PlayerState.Normal;
+        currentlyPickupBody = null;
         startClimbPos = Vector3.zero;
         endClimbPos = Vector3.zero;
 

@@ -44,6 +44,16 @@ public class GameSceneTests
         PlatformMoveCtr platform = Spawned<PlatformMoveCtr>().Single();
         Assert.Equal((1, PlatformMoveCtr.PlatformStat.Off, 2), (platform.PlatformCode, platform.currentStat, platform.positions.Count));
         Assert.Equal(1, Spawned<PlatformSwitchCtr>().Single().switchCode);
+
+        // A block on the top layer is built; a later load builds its file anew.
+        MapStruct top = Floor(1, 1, 0, 0);
+        top.staticBLocks.Add(I(2, MapMakerWFC.maxY - 1, 2));
+        Load(top);
+        Assert.Equal(6, Wfc.findCell(new Vector3(2, MapMakerWFC.maxY - 1, 2)).gObj.transform.childCount);
+        top.weaponsPickup.Add(I(0, 1, 0, (int)PickupType.knife));
+        Write(top, 20);
+        Wfc.loadGenerated = true;
+        Assert.True(Until(() => Spawned<WeaponPickup>().Count == 1, 0.5f));
     }
 
     [Fact]
@@ -616,6 +626,9 @@ public class GameSceneTests
         Run("Vertical 0.5 60", "Next", "Shoot", "wait 90");
         Assert.Equal(GS.Dead, G().guardState);
         Assert.False(pickup.activeSelf);
+        // The player dies carrying the body.
+        Run("Vertical 0.5 130", "click onPlayerPickupDrop");
+        Assert.True(Until(() => P().input.state == inputPlayer.PlayerState.Carry, 3.5f));
 
         C.setAlert();
         P().recieveBullet();
@@ -671,6 +684,12 @@ public class GameSceneTests
         Input.SetAxis("Vertical", 0);
         Run("Crouch", "wait 2");
         Assert.False(player.GetBool("Run"));
+        Assert.True(player.GetBool("Sneak"));
+
+        // The intro's forced animation stays on through a crouch toggle.
+        P().GetComponent<charactareAnimController>().forceAnimationForIntro = true;
+        Run("Crouch", "wait 2");
+        Assert.False(P().input.isCrouched);
         Assert.True(player.GetBool("Sneak"));
     }
 

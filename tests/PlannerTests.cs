@@ -72,10 +72,13 @@ public class PlannerTests
         Assert.True(Vector3.Angle(look - h.transform.position, h.transform.forward) < 5f);
         Assert.False(h.anim.GetBool("walk-rifle-crouch"));
 
-        // The stop order holds for its time; then, crouched with nothing queued, it idles crouched.
+        // Crouched, it idles crouched while the stop order holds for its time, and after it.
+        Assert.True(h.anim.GetBool("idle-rifle-crouch"));
         Wait(2.5f);
-        Assert.False(h.anim.GetBool("idle-rifle-crouch"));
+        Assert.Matches(@"char 1\* \S+ tasks=1 crouching=True", Host.Status());
+        Assert.True(h.anim.GetBool("idle-rifle-crouch"));
         Wait(1f);
+        Assert.Matches(@"char 1\* \S+ tasks=0 crouching=True", Host.Status());
         Assert.True(h.anim.GetBool("idle-rifle-crouch"));
         Run("click standAction", "wait 2");
         Assert.False(h.isCrouching);

@@ -303,8 +303,9 @@ public class RulesTests
         Assert.True(C.alert);
         Assert.False(P().isDead);
         bool ran = false;
-        Assert.True(Until(() => { ran |= G().animator.GetBool("RunAlerted"); return G().transform.position.x > 2.5f; }, 5f));
+        Assert.True(Until(() => { ran |= G().animator.GetBool("RunAlerted"); return G().canSeePlayer; }, 5f));
         Assert.True(ran);
+        Assert.True(G().transform.position.x > 2f);
 
         // Out of reach: an upper deck (top 3.5) the player drops off, out of the guard's sight, to a lower floor.
         m = new MapStruct();

@@ -32,9 +32,9 @@ public class Hovl_LaserV2 : MonoBehaviour
             // When haveCollider is set, the two inspector-assigned boxes are replaced by new ones
             // on this object; the second becomes a trigger so overlaps are reported alongside the
             // solid box.
-            collider = ((Component)base.transform).gameObject.AddComponent<BoxCollider>();
-            colliderTrigguer = ((Component)base.transform).gameObject.AddComponent<BoxCollider>();
-            ((Collider)colliderTrigguer).isTrigger = true;
+            collider = gameObject.AddComponent<BoxCollider>();
+            colliderTrigguer = gameObject.AddComponent<BoxCollider>();
+            colliderTrigguer.isTrigger = true;
         }
         Laser = GetComponent<LineRenderer>();
         Effects = GetComponentsInChildren<ParticleSystem>();
@@ -50,68 +50,66 @@ public class Hovl_LaserV2 : MonoBehaviour
 
     void Update()
     {
-        ((Renderer)Laser).material.SetTextureScale("_MainTex", new Vector2(Length[0],Length[1]));
-        ((Renderer)Laser).material.SetTextureScale("_Noise", new Vector2(Length[2], Length[3]));
+        Laser.material.SetTextureScale("_MainTex", new Vector2(Length[0],Length[1]));
+        Laser.material.SetTextureScale("_Noise", new Vector2(Length[2], Length[3]));
         
         // Once DisablePrepare has run, UpdateSaver stops all beam, collider and effect updates for
         // good; only the texture scale above keeps being set.
-        if ((Object)Laser != (Object)null && !UpdateSaver)
+        if (Laser != null && !UpdateSaver)
         {
             Laser.SetPosition(0, transform.position);
 
-            RaycastHit val;
+            RaycastHit hit;
             // The LaserBox layer is excluded so the ray passes through the laser's own hit boxes
             // instead of stopping on them.
-            LayerMask val2 = LayerMask.GetMask("LaserBox");
+            LayerMask laserBoxMask = LayerMask.GetMask("LaserBox");
 
-            if (Physics.Raycast(((Transform)transform).position, ((Transform)transform).TransformDirection(Vector3.forward), out val, MaxLength, ~val2))
+            if (Physics.Raycast(transform.position, transform.TransformDirection(Vector3.forward), out hit, MaxLength, ~laserBoxMask))
             {
-                Laser.SetPosition(1, val.point);
-                updateCollider(val.point);
-                HitEffect.transform.position = val.point + val.normal * HitOffset;
+                Laser.SetPosition(1, hit.point);
+                updateCollider(hit.point);
+                HitEffect.transform.position = hit.point + hit.normal * HitOffset;
                 if (useLaserRotation)
                 {
                     HitEffect.transform.rotation = transform.rotation;
                 }
                 else
                 {
-                    HitEffect.transform.LookAt(val.point + val.normal);
+                    HitEffect.transform.LookAt(hit.point + hit.normal);
                 }
-                ParticleSystem[] effects = Effects;
-                foreach (ParticleSystem val3 in effects)
+                foreach (ParticleSystem effect in Effects)
                 {
-                    if (!val3.isPlaying)
+                    if (!effect.isPlaying)
                     {
-                        val3.Play();
+                        effect.Play();
                     }
                 }
 
                 // Texture tiling follows beam length so the texture is not stretched. For example,
                 // a 4 unit beam with MainTextureLength 1 gives a U scale of 4.
-                Length[0] = MainTextureLength * Vector3.Distance(transform.position, val.point);
-                Length[2] = NoiseTextureLength * Vector3.Distance(transform.position, val.point);
+                Length[0] = MainTextureLength * Vector3.Distance(transform.position, hit.point);
+                Length[2] = NoiseTextureLength * Vector3.Distance(transform.position, hit.point);
                 
             }
             else
             {
                 // On a miss the beam ends at MaxLength along forward. Setting MaxLength to a tiny
                 // value, as the gate does, is how the beam gets shortened to nearly nothing.
-                Vector3 val4 = ((Transform)transform).position + ((Transform)transform).forward * MaxLength;
-                Laser.SetPosition(1, val4);
-                updateCollider(val4);
-                HitEffect.transform.position = val4;
+                Vector3 endPoint = transform.position + transform.forward * MaxLength;
+                Laser.SetPosition(1, endPoint);
+                updateCollider(endPoint);
+                HitEffect.transform.position = endPoint;
                 // On a miss only the hit particles are stopped. The beam effects keep playing.
-                ParticleSystem[] hit = Hit;
-                foreach (ParticleSystem val5 in hit)
+                foreach (ParticleSystem effect in Hit)
                 {
-                    if (val5.isPlaying)
+                    if (effect.isPlaying)
                     {
-                        val5.Stop();
+                        effect.Stop();
                     }
                 }
 
-                Length[0] = MainTextureLength * Vector3.Distance(transform.position, val4);
-                Length[2] = NoiseTextureLength * Vector3.Distance(transform.position, val4);
+                Length[0] = MainTextureLength * Vector3.Distance(transform.position, endPoint);
+                Length[2] = NoiseTextureLength * Vector3.Distance(transform.position, endPoint);
             }
             
             // LaserSaver makes this run at most once, so the renderer is switched back on only
@@ -119,7 +117,7 @@ public class Hovl_LaserV2 : MonoBehaviour
             if (!Laser.enabled && !LaserSaver)
             {
                 LaserSaver = true;
-                ((Renderer)Laser).enabled = true;
+                Laser.enabled = true;
             }
         }
     }
@@ -131,10 +129,9 @@ public class Hovl_LaserV2 : MonoBehaviour
     /// </summary>
     void updateCollider(Vector3 point)
     {
-        if ((Object)collider != (Object)null)
+        if (collider != null)
         {
             float absX = Mathf.Abs(transform.position.x - point.x);
-            float absY = Mathf.Abs(transform.position.y - point.y);
             float absZ = Mathf.Abs(transform.position.z - point.z);
             // This keeps a beam lying along one world axis from getting a zero-width box. For
             // example, an offset of (0, 0, 3) gives a size of (0.1, 0.1, 3) and a centre of (0, 0,
@@ -162,10 +159,9 @@ public class Hovl_LaserV2 : MonoBehaviour
             }
         }
 
-        if ((Object)colliderTrigguer != (Object)null)
+        if (colliderTrigguer != null)
         {
             float absX = Mathf.Abs(transform.position.x - point.x);
-            float absY = Mathf.Abs(transform.position.y - point.y);
             float absZ = Mathf.Abs(transform.position.z - point.z);
             // Sizes below boxTrigguerMinSize are raised to it.
             if (absX < boxTrigguerMinSize)
@@ -200,19 +196,18 @@ public class Hovl_LaserV2 : MonoBehaviour
     /// </summary>
     public void DisablePrepare()
     {
-        if ((Object)Laser != (Object)null)
+        if (Laser != null)
         {
-            ((Renderer)Laser).enabled = false;
+            Laser.enabled = false;
         }
         UpdateSaver = true;
         if (Effects != null)
         {
-            ParticleSystem[] effects = Effects;
-            foreach (ParticleSystem val in effects)
+            foreach (ParticleSystem effect in Effects)
             {
-                if (val.isPlaying)
+                if (effect.isPlaying)
                 {
-                    val.Stop();
+                    effect.Stop();
                 }
             }
         }

@@ -1231,8 +1231,8 @@ public class EvilGard: MonoBehaviour
                 lastTimePathCalculated = Time.fixedTime;
                 pathCalculating = true;
                 pathCalculated = false;
-                PathCalculator.GetInstance().GetPath(new OnPathDelegate(processPathDone),
-                    (transform.position), (lastPatrolPosition));    
+                PathCalculator.GetInstance().GetPath(processPathDone,
+                    transform.position, lastPatrolPosition);    
             }
         }
     }
@@ -1378,7 +1378,7 @@ public class EvilGard: MonoBehaviour
     }
 
     /// <summary>
-    /// The shown code only appends the vector path and drops its first point, which is the start
+    /// This only appends the vector path and drops its first point, which is the start
     /// node the guard already stands on.
     /// </summary>
     private void onPathFindCompleted(Path pathFinder)
@@ -1416,13 +1416,13 @@ public class EvilGard: MonoBehaviour
         {
             if (!pl.isDead)
             {
-                Transform player = pl.GetHeadPostion();
+                Transform playerHead = pl.GetHeadPostion();
 
                 // This is reset for every living player checked, so it only stays true for the
                 // player returned below.
                 captured = false;
                 var location = eyePosition.position;
-                var target = player.position;
+                var target = playerHead.position;
                 var vectorToTarget = target - location;
                 debugDistance = vectorToTarget.magnitude;
                 if (vectorToTarget.magnitude <= seeDistance)
@@ -1446,26 +1446,26 @@ public class EvilGard: MonoBehaviour
                         debugCompute = ((seeAngle / 2) - vectorToTarget.magnitude);
                         RaycastHit hit = new RaycastHit();
                         debugPlayerTag = "ray cast";
-                        bool interupted = false;
+                        bool rayHitPlayer = false;
                         
                         try
                         {
-                            interupted = Physics.Raycast
+                            rayHitPlayer = Physics.Raycast
                                 (eyePosition.position, target - eyePosition.position, out hit, seeDistance,
                                     Physics.AllLayers);
 
-                            if (interupted)
+                            if (rayHitPlayer)
                             {
                                 var hitPlayer = hit.transform.gameObject.GetComponent<Player>();
                                 if (hitPlayer == null)
                                 {
-                                    interupted = false;
+                                    rayHitPlayer = false;
                                 }
                                 else
                                 {
                                     if (hitPlayer != null && hitPlayer.isHiddenInSmoke())
                                     {
-                                        interupted = false;
+                                        rayHitPlayer = false;
                                     }    
                                 }
                                 debugPlayerTag = "first tag" + hit.transform.name;
@@ -1475,25 +1475,25 @@ public class EvilGard: MonoBehaviour
                             // Hip rays are cast only for a standing player, so a crouched player
                             // is spotted solely by the head ray. Each later ray runs only if the
                             // previous one failed to hit a visible player.
-                            if (!interupted && !pl.input.isCrouched)
+                            if (!rayHitPlayer && !pl.input.isCrouched)
                             {
-                                interupted = Physics.Raycast
+                                rayHitPlayer = Physics.Raycast
                                     (eyePosition.position, pl.hipLeftPostion.position - eyePosition.position, out hit,
                                         seeDistance, Physics.AllLayers);
 
                                 
-                                if (interupted)
+                                if (rayHitPlayer)
                                 {
                                     var hitPlayer = hit.transform.gameObject.GetComponent<Player>();
                                     if (hitPlayer == null)
                                     {
-                                        interupted = false;
+                                        rayHitPlayer = false;
                                     }
                                     else
                                     {
                                         if (hitPlayer != null && hitPlayer.isHiddenInSmoke())
                                         {
-                                            interupted = false;
+                                            rayHitPlayer = false;
                                         }    
                                     }
                                     debugPlayerTag = "second tag" + hit.transform.name;
@@ -1501,26 +1501,26 @@ public class EvilGard: MonoBehaviour
                                 }
                             }
 
-                            if (!interupted && !pl.input.isCrouched)
+                            if (!rayHitPlayer && !pl.input.isCrouched)
                             {
-                                interupted = Physics.Raycast
+                                rayHitPlayer = Physics.Raycast
                                     (eyePosition.position, pl.hipRightPostion.position - eyePosition.position,
                                         out hit,
                                         seeDistance, Physics.AllLayers);
 
-                                if (interupted)
+                                if (rayHitPlayer)
                                 {
                                     var hitPlayer = hit.transform.gameObject.GetComponent<Player>();
 
                                     if (hitPlayer == null)
                                     {
-                                        interupted = false;
+                                        rayHitPlayer = false;
                                     }
                                     else
                                     {
                                         if (hitPlayer != null && hitPlayer.isHiddenInSmoke())
                                         {
-                                            interupted = false;
+                                            rayHitPlayer = false;
                                         }    
                                     }
                                     debugPlayerTag = "third tag" + hit.transform.name;
@@ -1536,7 +1536,7 @@ public class EvilGard: MonoBehaviour
                         
                         // The hit here is the last raycast performed, so a positive result always
                         // refers to the ray that last found the player outside smoke.
-                        if (interupted)
+                        if (rayHitPlayer)
                         {
                             debugPlayerTag = hit.transform.name;
                             var playerScript = hit.transform.gameObject.GetComponent<Player>();
@@ -1701,16 +1701,16 @@ public class EvilGard: MonoBehaviour
         // The probe moves the controller down by one frame's worth to read the collision flags.
         // The saved position is then restored, so the test never shifts the guard itself.
         var collisionFlags = ct.Move(Vector3.down * Time.deltaTime);
-        bool resultVal = false;
+        bool collidedBelow = false;
         if ((collisionFlags & CollisionFlags.CollidedBelow) == CollisionFlags.CollidedBelow)
         {
-            resultVal = true;
+            collidedBelow = true;
         }
         // The zero move comes before the transform restore so the controller settles before the
         // position is overwritten.
         ct.Move(Vector3.zero);
         transform.position = originPosition;
-        return resultVal;
+        return collidedBelow;
     }
     private void StopAllaudio()
     {
@@ -1821,13 +1821,13 @@ public class EvilGard: MonoBehaviour
                     delayTask.m_taskDelay = commandTaskSoundDelay / 2;
                     commandedTaskList.Add(delayTask);
                 
-                    CommandedTask text = new CommandedTask(GuardCommandTaskType.Text);
-                    text.m_text = "Oki";
-                    commandedTaskList.Add(text);
+                    CommandedTask textTask = new CommandedTask(GuardCommandTaskType.Text);
+                    textTask.m_text = "Oki";
+                    commandedTaskList.Add(textTask);
                 
-                    var noTask = new CommandedTask(GuardCommandTaskType.OkiSound);
-                    noTask.m_taskDelay = commandTaskSoundDelay / 2;
-                    commandedTaskList.Add(noTask);
+                    var okiTask = new CommandedTask(GuardCommandTaskType.OkiSound);
+                    okiTask.m_taskDelay = commandTaskSoundDelay / 2;
+                    commandedTaskList.Add(okiTask);
 
                     var tasktoOpen = new CommandedTask(GuardCommandTaskType.OpenDoor);
                     commandedTaskList.Add(tasktoOpen);
@@ -1839,9 +1839,9 @@ public class EvilGard: MonoBehaviour
                     delayTask.m_taskDelay = commandTaskSoundDelay / 2;
                     commandedTaskList.Add(delayTask);
                     
-                    CommandedTask text = new CommandedTask(GuardCommandTaskType.Text);
-                    text.m_text = "No";
-                    commandedTaskList.Add(text);
+                    CommandedTask textTask = new CommandedTask(GuardCommandTaskType.Text);
+                    textTask.m_text = "No";
+                    commandedTaskList.Add(textTask);
                 
                     var noTask = new CommandedTask(GuardCommandTaskType.NoSound);
                     noTask.m_taskDelay = commandTaskSoundDelay / 2;
@@ -1868,9 +1868,9 @@ public class EvilGard: MonoBehaviour
             delayTask.m_taskDelay = commandTaskSoundDelay;
             commandedTaskList.Add(delayTask);
                 
-            CommandedTask text = new CommandedTask(GuardCommandTaskType.Text);
-            text.m_text = "Oki";
-            commandedTaskList.Add(text);
+            CommandedTask textTask = new CommandedTask(GuardCommandTaskType.Text);
+            textTask.m_text = "Oki";
+            commandedTaskList.Add(textTask);
                 
             var okiTask = new CommandedTask(GuardCommandTaskType.OkiSound);
             okiTask.m_taskDelay = commandTaskSoundDelay / 2;
@@ -1892,13 +1892,13 @@ public class EvilGard: MonoBehaviour
             delayTask.m_taskDelay = commandTaskSoundDelay;
             commandedTaskList.Add(delayTask);
                 
-            CommandedTask text = new CommandedTask(GuardCommandTaskType.Text);
-            text.m_text = "Oki";
-            commandedTaskList.Add(text);
+            CommandedTask textTask = new CommandedTask(GuardCommandTaskType.Text);
+            textTask.m_text = "Oki";
+            commandedTaskList.Add(textTask);
                 
-            var OkiTask = new CommandedTask(GuardCommandTaskType.IGoSound);
-            OkiTask.m_taskDelay = commandTaskSoundDelay;
-            commandedTaskList.Add(OkiTask);
+            var iGoTask = new CommandedTask(GuardCommandTaskType.IGoSound);
+            iGoTask.m_taskDelay = commandTaskSoundDelay;
+            commandedTaskList.Add(iGoTask);
             
             CommandedTask walkTask = new CommandedTask(GuardCommandTaskType.Walk);
             commandedTaskList.Add(walkTask);
@@ -1916,9 +1916,9 @@ public class EvilGard: MonoBehaviour
         delayTask.m_taskDelay = commandTaskSoundDelay;
         commandedTaskList.Add(delayTask);
                 
-        CommandedTask text = new CommandedTask(GuardCommandTaskType.Text);
-        text.m_text = "Oki";
-        commandedTaskList.Add(text);
+        CommandedTask textTask = new CommandedTask(GuardCommandTaskType.Text);
+        textTask.m_text = "Oki";
+        commandedTaskList.Add(textTask);
                 
         var okiTask = new CommandedTask(GuardCommandTaskType.OkiSound);
         okiTask.m_taskDelay = commandTaskSoundDelay / 2;
@@ -1934,9 +1934,9 @@ public class EvilGard: MonoBehaviour
         delayTask.m_taskDelay = commandTaskSoundDelay;
         commandedTaskList.Add(delayTask);
                 
-        CommandedTask text = new CommandedTask(GuardCommandTaskType.Text);
-        text.m_text = "Oki";
-        commandedTaskList.Add(text);
+        CommandedTask textTask = new CommandedTask(GuardCommandTaskType.Text);
+        textTask.m_text = "Oki";
+        commandedTaskList.Add(textTask);
                 
         var okiTask = new CommandedTask(GuardCommandTaskType.OkiSound);
         okiTask.m_taskDelay = commandTaskSoundDelay / 2;
@@ -1955,17 +1955,17 @@ public class EvilGard: MonoBehaviour
     /// </summary>
     void OnTriggerEnter(Collider other)
     {
-        var dot = other.gameObject.GetComponentInParent<LaserGateOpener>();
-        if (dot != null)
+        var opener = other.gameObject.GetComponentInParent<LaserGateOpener>();
+        if (opener != null)
         {
-            laserGateOpener = dot;
+            laserGateOpener = opener;
         }
     }
 
     void OnTriggerExit(Collider other)
     {
-        var dot = other.gameObject.GetComponentInParent<LaserGateOpener>();
-        if (dot != null)
+        var opener = other.gameObject.GetComponentInParent<LaserGateOpener>();
+        if (opener != null)
         {
             laserGateOpener = null;
         }
@@ -2129,7 +2129,7 @@ public class EvilGard: MonoBehaviour
             {
                 guard.playerCalled(chassingPlayer.transform.position);
             }
-        };
+        }
     }
 
     private void doWeopenDisplay()
@@ -2188,7 +2188,7 @@ public class EvilGard: MonoBehaviour
         
         pathCalculating = true;
         pathCalculated = false;
-        PathCalculator.GetInstance().GetPath(new OnPathDelegate( processPathDone), (transform.position) , (lastPlayerPosition));
+        PathCalculator.GetInstance().GetPath(processPathDone, transform.position, lastPlayerPosition);
         lastPlayerPostionChanged = false;
     }
     
@@ -2206,7 +2206,7 @@ public class EvilGard: MonoBehaviour
         pathCalculating = true;
         pathCalculated = false;
         Debug.Log("find path from " + transform.position + " to " + lastTimeHeardPlayerPosition);
-        PathCalculator.GetInstance().GetPath(new OnPathDelegate( processPathDone), (transform.position) , (lastTimeHeardPlayerPosition));
+        PathCalculator.GetInstance().GetPath(processPathDone, transform.position, lastTimeHeardPlayerPosition);
         lastPlayerPostionChanged = false;
     }
 
@@ -2266,10 +2266,10 @@ public class EvilGard: MonoBehaviour
         isOnRamp = false;
         // The cell probe sits 0.01 m below the feet so it reads the tile the guard is standing on.
         // Standing on a ramp disables the fall check entirely.
-        var teste = InGameManager.GetInstance().mapMakerWFC.findCell((transform.position - new Vector3(0,0.01f,0)),true,false);
-        if (teste != null)
+        var cellUnderFeet = InGameManager.GetInstance().mapMakerWFC.findCell((transform.position - new Vector3(0,0.01f,0)),true,false);
+        if (cellUnderFeet != null)
         {
-            if (teste.gObjType == CityWFC.MapGenericConstants.staticRamp)
+            if (cellUnderFeet.gObjType == CityWFC.MapGenericConstants.staticRamp)
             {
                 isOnRamp = true;
             }    
@@ -2286,18 +2286,18 @@ public class EvilGard: MonoBehaviour
         }
         // This looks 1/8 m (0.125) ahead and 0.4 m down for ground. If none is found, it checks
         // for a ramp slightly above the same spot before reporting a drop.
-        var tester = InGameManager.GetInstance().mapMakerWFC.findCell((transform.position + (transform.forward/distance))-posDelta,preciseGround,false);
+        var cellAhead = InGameManager.GetInstance().mapMakerWFC.findCell((transform.position + (transform.forward/distance))-posDelta,preciseGround,false);
 
-        if (tester != null)
+        if (cellAhead != null)
         {
             return false;
         }
         else
         {
-            tester = InGameManager.GetInstance().mapMakerWFC.findCell((transform.position + (transform.forward/distance)+new Vector3(0,0.07f,0)),true,printdebug);
-            if (tester!=null)
+            cellAhead = InGameManager.GetInstance().mapMakerWFC.findCell((transform.position + (transform.forward/distance)+new Vector3(0,0.07f,0)),true,printdebug);
+            if (cellAhead!=null)
             {
-                if (tester.gObjType == CityWFC.MapGenericConstants.staticRamp)
+                if (cellAhead.gObjType == CityWFC.MapGenericConstants.staticRamp)
                 {
                     return false;
                 }

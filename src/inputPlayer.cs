@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using SimpleInputNamespace;
 using UnityEngine;
 
@@ -476,10 +475,10 @@ public class inputPlayer : MonoBehaviour
                     
                     // Guards closer than 2 units get 5 extra degrees of aim tolerance, so with the
                     // default 12.5 a close guard is taken within 17.5 degrees.
-                    float firstAtackedGuardWithAngle = 0;
+                    float closeGuardExtraAngle = 0;
                     if (distanceVector.magnitude < 2)
                     {
-                        firstAtackedGuardWithAngle = 5;
+                        closeGuardExtraAngle = 5;
                     }
 
                     distanceVector.y = 0;
@@ -488,7 +487,7 @@ public class inputPlayer : MonoBehaviour
                     myForwardWithoutAngle.y = 0f;
 
                     var angle = Math.Abs(Vector3.Angle(distanceVector, myForwardWithoutAngle));
-                    if (angle < (maxAngleCorrectionFiring + firstAtackedGuardWithAngle))
+                    if (angle < (maxAngleCorrectionFiring + closeGuardExtraAngle))
                     {
                         // the first target within the allowed angle is taken
                         float playerAnglY = Mathf.Atan2(distanceVector.x, distanceVector.z) * Mathf.Rad2Deg;
@@ -532,8 +531,6 @@ public class inputPlayer : MonoBehaviour
                         if (Physics.Raycast(shootStart.position, (goodEnemy.playerAimAtThis.position- shootStart.position).normalized,
                                 out shootHit, maxShootDistance + 1f))
                         {
-
-                            string hitTag = shootHit.transform.tag;
 
                             UnityEngine.Debug.Log("hit guard"+shootHit.transform.name);
 
@@ -716,8 +713,8 @@ public class inputPlayer : MonoBehaviour
     /// </summary>
     public void positionSetting(Vector3 newPos)
     {
-        Vector3 temp = newPos - transform.position;
-        ct.Move(temp);
+        Vector3 delta = newPos - transform.position;
+        ct.Move(delta);
         ct.Move(new Vector3(0, 0, 0));
     }
 
@@ -1156,8 +1153,8 @@ public class inputPlayer : MonoBehaviour
 
         // Horizontal motion is cut 0.2 s after last touching ground, so a character walking off a
         // ledge keeps its momentum only briefly and then falls straight down.
-        double ts = Time.fixedTimeAsDouble - lastTimeGrounded;
-        if (ts > 0.2f)
+        double timeSinceGrounded = Time.fixedTimeAsDouble - lastTimeGrounded;
+        if (timeSinceGrounded > 0.2f)
         {
             mouveDirection.x = 0;
             mouveDirection.z = 0;
@@ -1285,11 +1282,11 @@ public class inputPlayer : MonoBehaviour
             platformMoveCtr = otherPlatformMoveCtr;
         }
 
-        LaserCloser lasC = other.gameObject.GetComponent<LaserCloser>();
-        if (lasC != null)
+        LaserCloser otherLaserCloser = other.gameObject.GetComponent<LaserCloser>();
+        if (otherLaserCloser != null)
         {
             UnityEngine.Debug.Log("found script" + other.gameObject.name);
-            laserCloser = lasC;
+            laserCloser = otherLaserCloser;
         }
 
         // Grenade pickups in range are tracked while their trigger overlaps and removed on exit.
@@ -1315,8 +1312,8 @@ public class inputPlayer : MonoBehaviour
             platformMoveCtr = null;
         }
 
-        LaserCloser lasC = other.gameObject.GetComponent<LaserCloser>();
-        if (lasC != null)
+        LaserCloser otherLaserCloser = other.gameObject.GetComponent<LaserCloser>();
+        if (otherLaserCloser != null)
         {
             UnityEngine.Debug.Log("found script" + other.gameObject.name);
             laserCloser = null;
@@ -1448,8 +1445,8 @@ public class inputPlayer : MonoBehaviour
         ct.enabled = true;
         // After the teleport this difference is zero, so these moves only resync the controller
         // and do not displace it.
-        Vector3 temp = newPos - transform.position;
-        ct.Move(temp);
+        Vector3 delta = newPos - transform.position;
+        ct.Move(delta);
         ct.Move(new Vector3(0, 0, 0));
     }
 

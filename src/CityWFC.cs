@@ -78,7 +78,7 @@ public class CityWFC
         //if cell is null 
         if (map[x, y, z] == null) return false;
         //if the code in the list is empty
-        if ((int)map[x, y, z].currentObjCode == (int)CityMapConstants.empty)
+        if (map[x, y, z].currentObjCode == CityMapConstants.empty)
             return false;
         return true;
 
@@ -168,7 +168,7 @@ public class CityWFC
         if (map[x, y, z] == null) return (int)CityMapConstants.empty;
 
         //if the code in the list is empty
-        if ((int)map[x, y, z].currentObjCode == (int)CityMapConstants.empty)
+        if (map[x, y, z].currentObjCode == CityMapConstants.empty)
             return (int)CityMapConstants.empty;
 
         int newCode = getSpecificBlockType(ref map, new Vector3Int(x, y, z), getGenericFromSpesific((int)map[x, y, z].currentObjCode));

@@ -26,8 +26,8 @@ public class MapLoader : MonoBehaviour
         
         // Players is 6 here, so six humains and cones are spawned but only indices 0 to 4 get list
         // entries.
-        string someJson = "{\r\n  \"Version\": 1,\r\n  \"GameMode\": 1,\r\n  \"Players\": 6,\r\n  \"weapons\":{\r\n      \"m16\": 2,\r\n      \"pistol\": 1,\r\n      \"shotGun\": 0,\r\n      \"mp5\": 0\r\n  }\r\n}";
-        map = JsonConvert.DeserializeObject<Map>(someJson);
+        string mapJson = "{\r\n  \"Version\": 1,\r\n  \"GameMode\": 1,\r\n  \"Players\": 6,\r\n  \"weapons\":{\r\n      \"m16\": 2,\r\n      \"pistol\": 1,\r\n      \"shotGun\": 0,\r\n      \"mp5\": 0\r\n  }\r\n}";
+        map = JsonConvert.DeserializeObject<Map>(mapJson);
         int playersCount = map.Players;
         players = new Humain[playersCount];
         fieldOfViews = new GameObject[playersCount];

@@ -20,18 +20,18 @@ public class MapPath
     public static List<Vector3> MapVector3ToVector3(List<Vector3Map> value)
     {
         List<Vector3> toReturn = new List<Vector3>();
-        foreach(Vector3Map com in value)
+        foreach(Vector3Map point in value)
         {
-            toReturn.Add(new Vector3(com.x, com.y, com.z));
+            toReturn.Add(new Vector3(point.x, point.y, point.z));
         }
         return toReturn;
     }
     public static List<Vector3Map> Vector3To3MapVector3(List<Vector3> value)
     {
         List<Vector3Map> toReturn = new List<Vector3Map>();
-        foreach (Vector3 com in value)
+        foreach (Vector3 point in value)
         {   
-            toReturn.Add(new Vector3Map(com.x, com.y, com.z));
+            toReturn.Add(new Vector3Map(point.x, point.y, point.z));
         }
         return toReturn;
     }

@@ -261,12 +261,12 @@ public class MapMakerWFC : MonoBehaviour
             // checks.
             for (int i = 0; i < levelSource.childCount; i++)
             {
-                Transform children = levelSource.GetChild(i);
-                if (children.name.Contains("StaticBlock"))
+                Transform levelChild = levelSource.GetChild(i);
+                if (levelChild.name.Contains("StaticBlock"))
                 {
-                    for (int j = 0; j < children.childCount; j++)
+                    for (int j = 0; j < levelChild.childCount; j++)
                     {
-                        Transform child = children.GetChild(j);
+                        Transform child = levelChild.GetChild(j);
                         // Only children whose names contain "blue" count as solid blocks. Other
                         // children of a StaticBlock group are skipped unless they are ramps.
                         if (child.name.Contains("blue"))
@@ -294,46 +294,46 @@ public class MapMakerWFC : MonoBehaviour
                         }
                     }
                 }
-                else if (children.name.Contains("StartContainer"))
+                else if (levelChild.name.Contains("StartContainer"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
                     arr.Add((int)pos.z);
                     mapstruct.players.Add(arr);
                 }
-                else if (children.name.Contains("EndContainer"))
+                else if (levelChild.name.Contains("EndContainer"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
                     arr.Add((int)pos.z);
                     mapstruct.endGoal.Add(arr);
                 }
-                else if (children.name.Contains("DropContainer"))
+                else if (levelChild.name.Contains("DropContainer"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
                     arr.Add((int)pos.z);
                     mapstruct.dropBodyGoal.Add(arr);
                 }
-                else if (children.name.Contains("Guard"))
+                else if (levelChild.name.Contains("Guard"))
                 {
                     // Guards and cameras keep float positions, unlike the int rows, so they can
                     // sit off-grid.
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     // Guard row: x, y, z, yRotation, color code, then loop flag (1 or 0). The
                     // loader treats the loop flag as optional.
                     List<float> arr = new List<float>();
                     arr.Add(pos.x);
                     arr.Add(pos.y);
                     arr.Add(pos.z);
-                    arr.Add(children.transform.eulerAngles.y);
-                    EvilGard evilGard = children.GetComponent<EvilGard>();
+                    arr.Add(levelChild.transform.eulerAngles.y);
+                    EvilGard evilGard = levelChild.GetComponent<EvilGard>();
                     arr.Add((int)evilGard.soldiersColor);
                     if (evilGard.loopPatrol)
                     {
@@ -349,19 +349,19 @@ public class MapMakerWFC : MonoBehaviour
                     // the loader relies on that order.
                     mapstruct.guardsPathIds.Add(evilGard.mapPathId);
                 }
-                else if (children.name.Contains("SecurityCamera"))
+                else if (levelChild.name.Contains("SecurityCamera"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<float> arr = new List<float>();
                     arr.Add(pos.x);
                     arr.Add(pos.y);
                     arr.Add(pos.z);
-                    arr.Add(children.transform.eulerAngles.y);
+                    arr.Add(levelChild.transform.eulerAngles.y);
                     mapstruct.cameras.Add(arr);
                 }
-                else if (children.name.Contains("GrenadeContainer"))
+                else if (levelChild.name.Contains("GrenadeContainer"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
@@ -370,9 +370,9 @@ public class MapMakerWFC : MonoBehaviour
                     arr.Add((int)PickupType.grenade);
                     mapstruct.weaponsPickup.Add(arr);
                 }
-                else if (children.name.Contains("KnifeContainer"))
+                else if (levelChild.name.Contains("KnifeContainer"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
@@ -380,9 +380,9 @@ public class MapMakerWFC : MonoBehaviour
                     arr.Add((int)PickupType.knife);
                     mapstruct.weaponsPickup.Add(arr);
                 }
-                else if (children.name.Contains("RiffleContainer"))
+                else if (levelChild.name.Contains("RiffleContainer"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
@@ -390,9 +390,9 @@ public class MapMakerWFC : MonoBehaviour
                     arr.Add((int)PickupType.riffle);
                     mapstruct.weaponsPickup.Add(arr);
                 }
-                else if (children.name.Contains("GunContainer"))
+                else if (levelChild.name.Contains("GunContainer"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
@@ -400,16 +400,16 @@ public class MapMakerWFC : MonoBehaviour
                     arr.Add((int)PickupType.gun);
                     mapstruct.weaponsPickup.Add(arr);
                 }
-                else if (children.name.Contains("LaserWallContainer"))
+                else if (levelChild.name.Contains("LaserWallContainer"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
                     arr.Add((int)pos.z);
                     // Laser row: x, y, z, yRotation, color code, then start state (1 or 0).
-                    arr.Add((int)children.transform.eulerAngles.y);
-                    LaserGateOpener laserGateOpener = children.GetComponentInChildren<LaserGateOpener>();
+                    arr.Add((int)levelChild.transform.eulerAngles.y);
+                    LaserGateOpener laserGateOpener = levelChild.GetComponentInChildren<LaserGateOpener>();
                     arr.Add((int)laserGateOpener.laserColor);
                     if (laserGateOpener.startStat)
                     {
@@ -422,45 +422,45 @@ public class MapMakerWFC : MonoBehaviour
 
                     mapstruct.laserWalls.Add(arr);
                 }
-                else if (children.name.Contains("Objectives"))
+                else if (levelChild.name.Contains("Objectives"))
                 {
-                    Objectives objectives = children.transform.GetComponent<Objectives>();
+                    Objectives objectives = levelChild.transform.GetComponent<Objectives>();
                     if (objectives != null)
                     {
                         mapstruct.objectives.AddRange(objectives.objectives());
                     }
-                }else if (children.name.Contains("PlatformButton"))
+                }else if (levelChild.name.Contains("PlatformButton"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
                     arr.Add((int)pos.z);
-                    arr.Add((int)children.transform.eulerAngles.y);
-                    PlatformSwitchCtr platformSwitchCtr = children.GetComponentInChildren<PlatformSwitchCtr>();
+                    arr.Add((int)levelChild.transform.eulerAngles.y);
+                    PlatformSwitchCtr platformSwitchCtr = levelChild.GetComponentInChildren<PlatformSwitchCtr>();
                     // Switch row: x, y, z, yRotation, switchCode. A switch is tied to platforms
                     // only through this code.
                     arr.Add(platformSwitchCtr.switchCode);
                     mapstruct.platformsCtr.Add(arr);
-                }else if (children.name.Contains("MovingPlatform"))
+                }else if (levelChild.name.Contains("MovingPlatform"))
                 {
-                    Vector3 pos = children.transform.position;
+                    Vector3 pos = levelChild.transform.position;
                     List<int> arr = new List<int>();
                     arr.Add((int)pos.x);
                     arr.Add((int)pos.y);
                     arr.Add((int)pos.z);
-                    arr.Add((int)children.transform.eulerAngles.y);
-                    PlatformMoveCtr platformMoveCtr = children.GetComponentInChildren<PlatformMoveCtr>();
+                    arr.Add((int)levelChild.transform.eulerAngles.y);
+                    PlatformMoveCtr platformMoveCtr = levelChild.GetComponentInChildren<PlatformMoveCtr>();
                     // Platform row: x, y, z, yRotation, PlatformCode, currentStat as an int.
                     arr.Add(platformMoveCtr.PlatformCode);
                     arr.Add((int)platformMoveCtr.currentStat);
                     mapstruct.platforms.Add(arr);
-                    MapPath mapP = new MapPath();
+                    MapPath platformPath = new MapPath();
                     // Platform paths carry no id. They match their platform only by position in
                     // the list, so mapPlatformPaths must stay in step with platforms.
-                    mapP.pathId= "";
-                    mapP.paths= MapPath.Vector3To3MapVector3(platformMoveCtr.positions);
-                    mapstruct.mapPlatformPaths.Add(mapP);
+                    platformPath.pathId= "";
+                    platformPath.paths= MapPath.Vector3To3MapVector3(platformMoveCtr.positions);
+                    mapstruct.mapPlatformPaths.Add(platformPath);
                 }
             }
 
@@ -468,10 +468,10 @@ public class MapMakerWFC : MonoBehaviour
             // guardsPathIds.
             foreach (string pathId in InGameManager.GetInstance().mapGuardPaths.Keys)
             {
-                MapPath mapP = new MapPath();
-                mapP.pathId = pathId;
-                mapP.paths = MapPath.Vector3To3MapVector3(InGameManager.GetInstance().mapGuardPaths[pathId].getPathing());
-                mapstruct.mapGuardPaths.Add(mapP);
+                MapPath guardPath = new MapPath();
+                guardPath.pathId = pathId;
+                guardPath.paths = MapPath.Vector3To3MapVector3(InGameManager.GetInstance().mapGuardPaths[pathId].getPathing());
+                mapstruct.mapGuardPaths.Add(guardPath);
             }
 
 
@@ -660,11 +660,11 @@ public class MapMakerWFC : MonoBehaviour
                 int indY = arr[1];
                 int indZ = arr[2];
 
-                GameObject skinEffects = GameObject.Instantiate(playerStartPositionEffect);
-                skinEffects.transform.position = new Vector3(indX, indY, indZ);
-                skinEffects.transform.eulerAngles = Vector3.zero;
-                skinEffects.SetActive(true);
-                objectToRemainInMemory.Add(skinEffects);
+                GameObject startEffect = GameObject.Instantiate(playerStartPositionEffect);
+                startEffect.transform.position = new Vector3(indX, indY, indZ);
+                startEffect.transform.eulerAngles = Vector3.zero;
+                startEffect.SetActive(true);
+                objectToRemainInMemory.Add(startEffect);
 
                 GameObject obj = GameObject.Instantiate(getPlayerSkin(countPLayers));
                 // Players spawn 1.53 above the stored start cell. The same raised point is stored
@@ -966,8 +966,8 @@ public class MapMakerWFC : MonoBehaviour
     /// </summary>
     private void collapseStaticBlock(ref CellData[,,] map, int x, int y, int z)
     {
-        CellData item = map[x, y, z];
-        GameObject obj;
+        CellData cell = map[x, y, z];
+        GameObject topFace;
         // The x neighbours are named front and back, and the z neighbours are named right and
         // left.
         bool frontOpen = true;
@@ -992,108 +992,108 @@ public class MapMakerWFC : MonoBehaviour
         }
 
         //base
-        float zRotation1 = 0;
-        float yRotation1 = 0;
+        float topZRotation = 0;
+        float topYRotation = 0;
         // The piece is chosen by how many sides have a block neighbour, and the rotation turns its
         // edge trim toward the bare sides. Combinations not listed fall to FourSides[1].
         if (leftOpen && rightOpen && frontOpen && backOpen)
         {
-            obj = GameObject.Instantiate(NoSides[0]);
+            topFace = GameObject.Instantiate(NoSides[0]);
         }
         else if (!leftOpen && !rightOpen && !frontOpen && !backOpen)
         {
-            obj = GameObject.Instantiate(FourSides[0]);
+            topFace = GameObject.Instantiate(FourSides[0]);
         }
         else if ((leftOpen && rightOpen) && !frontOpen && !backOpen)
         {
-            obj = GameObject.Instantiate(TwoSideOposite[0]);
-            yRotation1 = 90f;
+            topFace = GameObject.Instantiate(TwoSideOposite[0]);
+            topYRotation = 90f;
         }
         else if ((!leftOpen && !rightOpen) && (frontOpen && backOpen))
         {
-            obj = GameObject.Instantiate(TwoSideOposite[0]);
+            topFace = GameObject.Instantiate(TwoSideOposite[0]);
         }
         else if ((leftOpen && frontOpen) && rightOpen && !backOpen)
         {
-            obj = GameObject.Instantiate(OneSide[0]);
-            yRotation1 = -90;
+            topFace = GameObject.Instantiate(OneSide[0]);
+            topYRotation = -90;
         }
         else if ((leftOpen && !frontOpen) && (rightOpen && backOpen))
         {
-            obj = GameObject.Instantiate(OneSide[0]);
-            yRotation1 = 90;
+            topFace = GameObject.Instantiate(OneSide[0]);
+            topYRotation = 90;
         }
         else if ((leftOpen && frontOpen) && !rightOpen && backOpen)
         {
-            obj = GameObject.Instantiate(OneSide[0]);
-            yRotation1 = 180;
+            topFace = GameObject.Instantiate(OneSide[0]);
+            topYRotation = 180;
         }
         else if ((!leftOpen && frontOpen) && (rightOpen && backOpen))
         {
-            obj = GameObject.Instantiate(OneSide[0]);
-            yRotation1 = 0;
+            topFace = GameObject.Instantiate(OneSide[0]);
+            topYRotation = 0;
         }
         else if (leftOpen && frontOpen && !rightOpen && !backOpen)
         {
-            obj = GameObject.Instantiate(TwoSideCorner[0]);
-            yRotation1 = 180;
+            topFace = GameObject.Instantiate(TwoSideCorner[0]);
+            topYRotation = 180;
         }
         else if ((!leftOpen && !frontOpen) && (rightOpen && backOpen))
         {
-            obj = GameObject.Instantiate(TwoSideCorner[0]);
-            yRotation1 = 0;
+            topFace = GameObject.Instantiate(TwoSideCorner[0]);
+            topYRotation = 0;
         }
         else if ((!leftOpen && frontOpen) && rightOpen && !backOpen)
         {
-            obj = GameObject.Instantiate(TwoSideCorner[0]);
-            yRotation1 = -90;
+            topFace = GameObject.Instantiate(TwoSideCorner[0]);
+            topYRotation = -90;
         }
         else if ((leftOpen && !frontOpen) && (!rightOpen && backOpen))
         {
-            obj = GameObject.Instantiate(TwoSideCorner[0]);
-            yRotation1 = 90;
+            topFace = GameObject.Instantiate(TwoSideCorner[0]);
+            topYRotation = 90;
         }
         else if ((!leftOpen && !frontOpen) && (!rightOpen && backOpen))
         {
-            obj = GameObject.Instantiate(ThreeSides[0]);
+            topFace = GameObject.Instantiate(ThreeSides[0]);
         }
         else if ((!leftOpen && frontOpen) && (!rightOpen && !backOpen))
         {
-            obj = GameObject.Instantiate(ThreeSides[0]);
-            yRotation1 = 180;
+            topFace = GameObject.Instantiate(ThreeSides[0]);
+            topYRotation = 180;
         }
         else if (leftOpen && !frontOpen && (!rightOpen && !backOpen))
         {
-            obj = GameObject.Instantiate(ThreeSides[0]);
-            yRotation1 = 90;
+            topFace = GameObject.Instantiate(ThreeSides[0]);
+            topYRotation = 90;
         }
         else if ((!leftOpen && !frontOpen) && (rightOpen && !backOpen))
         {
-            obj = GameObject.Instantiate(ThreeSides[0]);
-            yRotation1 = -90;
+            topFace = GameObject.Instantiate(ThreeSides[0]);
+            topYRotation = -90;
         }
         else
         {
-            obj = GameObject.Instantiate(FourSides[1]);
+            topFace = GameObject.Instantiate(FourSides[1]);
         }
-        if (obj != null)
+        if (topFace != null)
         {
-            obj.transform.parent = item.gObj.transform;
+            topFace.transform.parent = cell.gObj.transform;
             // This face sits at local y +0.5 and is tilted 90 on x to lie flat. Its four checks
             // are the horizontal neighbours.
-            obj.transform.localPosition = new Vector3(0, 0.5f, 0);
-            obj.transform.localEulerAngles = new Vector3(90, yRotation1, zRotation1);
+            topFace.transform.localPosition = new Vector3(0, 0.5f, 0);
+            topFace.transform.localEulerAngles = new Vector3(90, topYRotation, topZRotation);
         }
 
         // The opposite horizontal face is always a plain NoSides piece at y -0.5, whatever the
         // neighbours are.
-        GameObject roof = GameObject.Instantiate(NoSides[0]);
-        roof.transform.parent = item.gObj.transform;
-        roof.transform.localPosition = new Vector3(0, -0.5f, 0);
-        roof.transform.localEulerAngles = new Vector3(-90, 0, 0);
+        GameObject bottomFace = GameObject.Instantiate(NoSides[0]);
+        bottomFace.transform.parent = cell.gObj.transform;
+        bottomFace.transform.localPosition = new Vector3(0, -0.5f, 0);
+        bottomFace.transform.localEulerAngles = new Vector3(-90, 0, 0);
 
         // The x-facing sides are judged by their z neighbours and by the cells above and below.
-        GameObject obj1;
+        GameObject frontFace;
         bool upOpen = true;
         // On the top layer there is no cell above, so upOpen is false.
         try
@@ -1125,93 +1125,93 @@ public class MapMakerWFC : MonoBehaviour
         }
 
         //base
-        float zRotation = 0;
+        float frontZRotation = 0;
         if (leftOpen1 && rightOpen1 && upOpen && downOpen)
         {
-            obj1 = GameObject.Instantiate(NoSides[0]);
+            frontFace = GameObject.Instantiate(NoSides[0]);
         }
         else if (!leftOpen1 && !rightOpen1 && !upOpen && !downOpen)
         {
-            obj1 = GameObject.Instantiate(FourSides[0]);
+            frontFace = GameObject.Instantiate(FourSides[0]);
         }
         else if ((leftOpen1 && rightOpen1) && !upOpen && !downOpen)
         {
-            obj1 = GameObject.Instantiate(TwoSideOposite[0]);
+            frontFace = GameObject.Instantiate(TwoSideOposite[0]);
         }
         else if ((!leftOpen1 && !rightOpen1) && (upOpen && downOpen))
         {
-            obj1 = GameObject.Instantiate(TwoSideOposite[0]);
-            zRotation = 90f;
+            frontFace = GameObject.Instantiate(TwoSideOposite[0]);
+            frontZRotation = 90f;
         }
         else if ((leftOpen1 && rightOpen1) && upOpen && !downOpen)
         {
-            obj1 = GameObject.Instantiate(OneSide[0]);
+            frontFace = GameObject.Instantiate(OneSide[0]);
         }
         else if ((leftOpen1 && rightOpen1) && !upOpen && downOpen)
         {
-            obj1 = GameObject.Instantiate(OneSide[0]);
-            zRotation = 180;
+            frontFace = GameObject.Instantiate(OneSide[0]);
+            frontZRotation = 180;
         }
         else if ((leftOpen1 && !rightOpen1) && (upOpen && downOpen))
         {
-            obj1 = GameObject.Instantiate(OneSide[0]);
-            zRotation = -90;
+            frontFace = GameObject.Instantiate(OneSide[0]);
+            frontZRotation = -90;
         }
         else if ((!leftOpen1 && rightOpen1) && (upOpen && downOpen))
         {
-            obj1 = GameObject.Instantiate(OneSide[0]);
-            zRotation = 90;
+            frontFace = GameObject.Instantiate(OneSide[0]);
+            frontZRotation = 90;
         }
         else if ((leftOpen1 && !rightOpen1) && upOpen && !downOpen)
         {
-            obj1 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation = 0;
+            frontFace = GameObject.Instantiate(TwoSideCorner[0]);
+            frontZRotation = 0;
         }
         else if ((!leftOpen1 && rightOpen1) && (!upOpen && downOpen))
         {
-            obj1 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation = 180;
+            frontFace = GameObject.Instantiate(TwoSideCorner[0]);
+            frontZRotation = 180;
         }
         else if ((!leftOpen1 && rightOpen1) && upOpen && !downOpen)
         {
-            obj1 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation = 90f;
+            frontFace = GameObject.Instantiate(TwoSideCorner[0]);
+            frontZRotation = 90f;
         }
         else if ((leftOpen1 && !rightOpen1) && (!upOpen && downOpen))
         {
-            obj1 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation = -90;
+            frontFace = GameObject.Instantiate(TwoSideCorner[0]);
+            frontZRotation = -90;
         }
         else if ((!leftOpen1 && !rightOpen1) && (!upOpen && downOpen))
         {
-            obj1 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation = -90;
+            frontFace = GameObject.Instantiate(ThreeSides[0]);
+            frontZRotation = -90;
         }
         else if ((!leftOpen1 && !rightOpen1) && (upOpen && !downOpen))
         {
-            obj1 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation = 90;
+            frontFace = GameObject.Instantiate(ThreeSides[0]);
+            frontZRotation = 90;
         }
         else if (leftOpen1 && !rightOpen1 && (!upOpen && !downOpen))
         {
-            obj1 = GameObject.Instantiate(ThreeSides[0]);
+            frontFace = GameObject.Instantiate(ThreeSides[0]);
         }
         else if ((!leftOpen1 && rightOpen1) && (!upOpen && !downOpen))
         {
-            obj1 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation = 180;
+            frontFace = GameObject.Instantiate(ThreeSides[0]);
+            frontZRotation = 180;
         }
         else
         {
-            obj1 = GameObject.Instantiate(FourSides[1]);
+            frontFace = GameObject.Instantiate(FourSides[1]);
         }
-        obj1.transform.parent = item.gObj.transform;
-        // This is the side at local x -0.5, turned 90 on y. zRotation spins the trim within that
-        // face.
-        obj1.transform.localPosition = new Vector3(-0.5f, 0, 0);
-        obj1.transform.localEulerAngles = new Vector3(0, 90, zRotation);
+        frontFace.transform.parent = cell.gObj.transform;
+        // This is the side at local x -0.5, turned 90 on y. frontZRotation spins the trim within
+        // that face.
+        frontFace.transform.localPosition = new Vector3(-0.5f, 0, 0);
+        frontFace.transform.localEulerAngles = new Vector3(0, 90, frontZRotation);
 
-        GameObject obj2;
+        GameObject backFace;
         bool upOpen2 = true;
         if (y + 1 >= maxY || map[x, y + 1, z] == null || map[x, y + 1, z] != null && map[x, y + 1, z].gObjType != MapGenericConstants.staticBlock)
         {
@@ -1234,95 +1234,95 @@ public class MapMakerWFC : MonoBehaviour
         }
 
         //base
-        float zRotation3 = 0;
+        float backZRotation = 0;
         if (leftOpen2 && rightOpen2 && upOpen2 && downOpen2)
         {
-            obj2 = GameObject.Instantiate(NoSides[0]);
+            backFace = GameObject.Instantiate(NoSides[0]);
         }
         else if (!leftOpen2 && !rightOpen2 && !upOpen2 && !downOpen2)
         {
-            obj2 = GameObject.Instantiate(FourSides[0]);
+            backFace = GameObject.Instantiate(FourSides[0]);
         }
         else if ((leftOpen2 && rightOpen2) && !upOpen2 && !downOpen2)
         {
-            obj2 = GameObject.Instantiate(TwoSideOposite[0]);
+            backFace = GameObject.Instantiate(TwoSideOposite[0]);
         }
         else if ((!leftOpen2 && !rightOpen2) && (upOpen2 && downOpen2))
         {
-            obj2 = GameObject.Instantiate(TwoSideOposite[0]);
-            zRotation3 = 90f;
+            backFace = GameObject.Instantiate(TwoSideOposite[0]);
+            backZRotation = 90f;
         }
         else if ((leftOpen2 && rightOpen2) && upOpen2 && !downOpen2)
         {
-            obj2 = GameObject.Instantiate(OneSide[0]);
+            backFace = GameObject.Instantiate(OneSide[0]);
         }
         else if ((leftOpen2 && rightOpen2) && !upOpen2 && downOpen2)
         {
-            obj2 = GameObject.Instantiate(OneSide[0]);
-            zRotation3 = 180;
+            backFace = GameObject.Instantiate(OneSide[0]);
+            backZRotation = 180;
         }
         else if ((leftOpen2 && !rightOpen2) && (upOpen2 && downOpen2))
         {
-            obj2 = GameObject.Instantiate(OneSide[0]);
-            zRotation3 = -90;
+            backFace = GameObject.Instantiate(OneSide[0]);
+            backZRotation = -90;
         }
         else if (!leftOpen2 && rightOpen2 && (upOpen2 && downOpen2))
         {
-            obj2 = GameObject.Instantiate(OneSide[0]);
-            zRotation3 = 90;
+            backFace = GameObject.Instantiate(OneSide[0]);
+            backZRotation = 90;
         }
         else if (leftOpen2 && !rightOpen2 && upOpen2 && !downOpen2)
         {
-            obj2 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation3 = -90;
+            backFace = GameObject.Instantiate(TwoSideCorner[0]);
+            backZRotation = -90;
         }
         else if (!leftOpen2 && rightOpen2 && !upOpen2 && downOpen2)
         {
-            obj2 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation3 = 90;
+            backFace = GameObject.Instantiate(TwoSideCorner[0]);
+            backZRotation = 90;
         }
         else if (!leftOpen2 && rightOpen2 && upOpen2 && !downOpen2)
         {
-            obj2 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation3 = 0;
+            backFace = GameObject.Instantiate(TwoSideCorner[0]);
+            backZRotation = 0;
         }
         else if ((leftOpen2 && !rightOpen2) && (!upOpen2 && downOpen2))
         {
-            obj2 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation3 = 180;
+            backFace = GameObject.Instantiate(TwoSideCorner[0]);
+            backZRotation = 180;
         }
         else if ((!leftOpen2 && !rightOpen2) && (!upOpen2 && downOpen2))
         {
-            obj2 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation3 = 90;
+            backFace = GameObject.Instantiate(ThreeSides[0]);
+            backZRotation = 90;
         }
         else if (!leftOpen2 && !rightOpen2 && upOpen2 && !downOpen2)
         {
-            obj2 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation3 = -90;
+            backFace = GameObject.Instantiate(ThreeSides[0]);
+            backZRotation = -90;
         }
         else if (leftOpen2 && !rightOpen2 && !upOpen2 && !downOpen2)
         {
-            obj2 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation3 = 180;
+            backFace = GameObject.Instantiate(ThreeSides[0]);
+            backZRotation = 180;
         }
         else if ((!leftOpen2 && rightOpen2) && (!upOpen2 && !downOpen2))
         {
-            obj2 = GameObject.Instantiate(ThreeSides[0]);
+            backFace = GameObject.Instantiate(ThreeSides[0]);
         }
         else
         {
-            obj2 = GameObject.Instantiate(FourSides[1]);
+            backFace = GameObject.Instantiate(FourSides[1]);
         }
-        obj2.transform.parent = item.gObj.transform;
-        obj2.transform.localPosition = new Vector3(0.5f, 0, 0);
+        backFace.transform.parent = cell.gObj.transform;
+        backFace.transform.localPosition = new Vector3(0.5f, 0, 0);
         // This is the side at local x +0.5, facing the other way. Its rotation is negated so the
         // same table matches the mirrored face.
-        obj2.transform.localEulerAngles = new Vector3(0, -90, -zRotation3);
+        backFace.transform.localEulerAngles = new Vector3(0, -90, -backZRotation);
 
         // The z-facing sides are judged by their x neighbours and by the cells above and below.
         // Here "up" and "down" mean x-1 and x+1.
-        GameObject obj4;
+        GameObject rightFace;
         bool upOpen4 = true;
         if (x - 1 < 0 || map[x - 1, y, z] == null || map[x - 1, y, z] != null && map[x - 1, y, z].gObjType != MapGenericConstants.staticBlock)
         {
@@ -1344,94 +1344,94 @@ public class MapMakerWFC : MonoBehaviour
             rightOpen4 = false;
         }
         //base
-        float zRotation2 = 0;
+        float rightZRotation = 0;
         if (rightOpen4 && leftOpen4 && upOpen4 && downOpen4)
         {
-            obj4 = GameObject.Instantiate(NoSides[0]);
+            rightFace = GameObject.Instantiate(NoSides[0]);
         }
         else if (!rightOpen4 && !leftOpen4 && !upOpen4 && !downOpen4)
         {
-            obj4 = GameObject.Instantiate(FourSides[0]);
+            rightFace = GameObject.Instantiate(FourSides[0]);
         }
         else if ((rightOpen4 && leftOpen4) && !upOpen4 && !downOpen4)
         {
-            obj4 = GameObject.Instantiate(TwoSideOposite[0]);
-            zRotation2 = 90f;
+            rightFace = GameObject.Instantiate(TwoSideOposite[0]);
+            rightZRotation = 90f;
         }
         else if ((!rightOpen4 && !leftOpen4) && (upOpen4 && downOpen4))
         {
-            obj4 = GameObject.Instantiate(TwoSideOposite[0]);
+            rightFace = GameObject.Instantiate(TwoSideOposite[0]);
         }
         else if (rightOpen4 && upOpen4 && leftOpen4 && !downOpen4)
         {
-            obj4 = GameObject.Instantiate(OneSide[0]);
-            zRotation2 = -90;
+            rightFace = GameObject.Instantiate(OneSide[0]);
+            rightZRotation = -90;
         }
         else if ((rightOpen4 && !upOpen4) && leftOpen4 && downOpen4)
         {
-            obj4 = GameObject.Instantiate(OneSide[0]);
-            zRotation2 = 90;
+            rightFace = GameObject.Instantiate(OneSide[0]);
+            rightZRotation = 90;
         }
         else if ((rightOpen4 && upOpen4) && !leftOpen4 && downOpen4)
         {
-            obj4 = GameObject.Instantiate(OneSide[0]);
-            zRotation2 = 180;
+            rightFace = GameObject.Instantiate(OneSide[0]);
+            rightZRotation = 180;
         }
         else if ((!rightOpen4 && upOpen4) && leftOpen4 && downOpen4)
         {
-            obj4 = GameObject.Instantiate(OneSide[0]);
-            zRotation2 = 0;
+            rightFace = GameObject.Instantiate(OneSide[0]);
+            rightZRotation = 0;
         }
         else if (rightOpen4 && upOpen4 && !leftOpen4 && !downOpen4)
         {
-            obj4 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation2 = -90;
+            rightFace = GameObject.Instantiate(TwoSideCorner[0]);
+            rightZRotation = -90;
         }
         else if ((!rightOpen4 && !upOpen4) && leftOpen4 && downOpen4)
         {
-            obj4 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation2 = 90;
+            rightFace = GameObject.Instantiate(TwoSideCorner[0]);
+            rightZRotation = 90;
         }
         else if ((!rightOpen4 && upOpen4) && leftOpen4 && !downOpen4)
         {
-            obj4 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation2 = 0;
+            rightFace = GameObject.Instantiate(TwoSideCorner[0]);
+            rightZRotation = 0;
         }
         else if ((rightOpen4 && !upOpen4) && !leftOpen4 && downOpen4)
         {
-            obj4 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation2 = 180;
+            rightFace = GameObject.Instantiate(TwoSideCorner[0]);
+            rightZRotation = 180;
         }
         else if ((!rightOpen4 && !upOpen4) && !leftOpen4 && downOpen4)
         {
-            obj4 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation2 = 180;
+            rightFace = GameObject.Instantiate(ThreeSides[0]);
+            rightZRotation = 180;
         }
         else if ((!rightOpen4 && upOpen4) && !leftOpen4 && !downOpen4)
         {
-            obj4 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation2 = 0;
+            rightFace = GameObject.Instantiate(ThreeSides[0]);
+            rightZRotation = 0;
         }
         else if (rightOpen4 && !upOpen4 && !leftOpen4 && !downOpen4)
         {
-            obj4 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation2 = -90;
+            rightFace = GameObject.Instantiate(ThreeSides[0]);
+            rightZRotation = -90;
         }
         else if ((!rightOpen4 && !upOpen4) && leftOpen4 && !downOpen4)
         {
-            obj4 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation2 = 90;
+            rightFace = GameObject.Instantiate(ThreeSides[0]);
+            rightZRotation = 90;
         }
         else
         {
-            obj4 = GameObject.Instantiate(FourSides[1]);
+            rightFace = GameObject.Instantiate(FourSides[1]);
         }
-        obj4.transform.parent = item.gObj.transform;
-        obj4.transform.localPosition = new Vector3(0, 0, 0.5f);
+        rightFace.transform.parent = cell.gObj.transform;
+        rightFace.transform.localPosition = new Vector3(0, 0, 0.5f);
         // This is the side at local z +0.5, turned 180.
-        obj4.transform.localEulerAngles = new Vector3(0, 180, zRotation2);
+        rightFace.transform.localEulerAngles = new Vector3(0, 180, rightZRotation);
 
-        GameObject obj3;
+        GameObject leftFace;
         bool upOpen1 = true;
         if (x - 1 < 0 || map[x - 1, y, z] == null || map[x - 1, y, z] != null && map[x - 1, y, z].gObjType != MapGenericConstants.staticBlock)
         {
@@ -1453,92 +1453,92 @@ public class MapMakerWFC : MonoBehaviour
             rightOpen3 = false;
         }
         //base
-        float zRotation5 = 0;
+        float leftZRotation = 0;
         if (rightOpen3 && leftOpen3 && upOpen1 && downOpen1)
         {
-            obj3 = GameObject.Instantiate(NoSides[0]);
+            leftFace = GameObject.Instantiate(NoSides[0]);
         }
         else if (!rightOpen3 && !leftOpen3 && !upOpen1 && !downOpen1)
         {
-            obj3 = GameObject.Instantiate(FourSides[0]);
+            leftFace = GameObject.Instantiate(FourSides[0]);
         }
         else if ((rightOpen3 && leftOpen3) && !upOpen1 && !downOpen1)
         {
-            obj3 = GameObject.Instantiate(TwoSideOposite[0]);
-            zRotation5 = 90f;
+            leftFace = GameObject.Instantiate(TwoSideOposite[0]);
+            leftZRotation = 90f;
         }
         else if ((!rightOpen3 && !leftOpen3) && (upOpen1 && downOpen1))
         {
-            obj3 = GameObject.Instantiate(TwoSideOposite[0]);
+            leftFace = GameObject.Instantiate(TwoSideOposite[0]);
         }
         else if ((rightOpen3 && upOpen1) && leftOpen3 && !downOpen1)
         {
-            obj3 = GameObject.Instantiate(OneSide[0]);
-            zRotation5 = 90f;
+            leftFace = GameObject.Instantiate(OneSide[0]);
+            leftZRotation = 90f;
         }
         else if ((rightOpen3 && !upOpen1) && (leftOpen3 && downOpen1))
         {
-            obj3 = GameObject.Instantiate(OneSide[0]);
-            zRotation5 = -90;
+            leftFace = GameObject.Instantiate(OneSide[0]);
+            leftZRotation = -90;
         }
         else if ((rightOpen3 && upOpen1) && !leftOpen3 && downOpen1)
         {
-            obj3 = GameObject.Instantiate(OneSide[0]);
-            zRotation5 = 180;
+            leftFace = GameObject.Instantiate(OneSide[0]);
+            leftZRotation = 180;
         }
         else if ((!rightOpen3 && upOpen1) && leftOpen3 && downOpen1)
         {
-            obj3 = GameObject.Instantiate(OneSide[0]);
-            zRotation5 = 0;
+            leftFace = GameObject.Instantiate(OneSide[0]);
+            leftZRotation = 0;
         }
         else if ((rightOpen3 && upOpen1) && !leftOpen3 && !downOpen1)
         {
-            obj3 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation5 = 180;
+            leftFace = GameObject.Instantiate(TwoSideCorner[0]);
+            leftZRotation = 180;
         }
         else if ((!rightOpen3 && !upOpen1) && (leftOpen3 && downOpen1))
         {
-            obj3 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation5 = 0;
+            leftFace = GameObject.Instantiate(TwoSideCorner[0]);
+            leftZRotation = 0;
         }
         else if ((!rightOpen3 && upOpen1) && (leftOpen3 && !downOpen1))
         {
-            obj3 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation5 = 90;
+            leftFace = GameObject.Instantiate(TwoSideCorner[0]);
+            leftZRotation = 90;
         }
         else if ((rightOpen3 && !upOpen1) && !leftOpen3 && downOpen1)
         {
-            obj3 = GameObject.Instantiate(TwoSideCorner[0]);
-            zRotation5 = -90;
+            leftFace = GameObject.Instantiate(TwoSideCorner[0]);
+            leftZRotation = -90;
         }
         else if ((!rightOpen3 && !upOpen1) && !leftOpen3 && downOpen1)
         {
-            obj3 = GameObject.Instantiate(ThreeSides[0]);
+            leftFace = GameObject.Instantiate(ThreeSides[0]);
         }
         else if ((!rightOpen3 && upOpen1) && (!leftOpen3 && !downOpen1))
         {
-            obj3 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation5 = 180;
+            leftFace = GameObject.Instantiate(ThreeSides[0]);
+            leftZRotation = 180;
         }
         else if ((rightOpen3 && !upOpen1) && (!leftOpen3 && !downOpen1))
         {
-            obj3 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation5 = -90;
+            leftFace = GameObject.Instantiate(ThreeSides[0]);
+            leftZRotation = -90;
         }
         else if ((!rightOpen3 && !upOpen1) && (leftOpen3 && !downOpen1))
         {
-            obj3 = GameObject.Instantiate(ThreeSides[0]);
-            zRotation5 = 90;
+            leftFace = GameObject.Instantiate(ThreeSides[0]);
+            leftZRotation = 90;
         }
         else
         {
-            obj3 = GameObject.Instantiate(FourSides[1]);
+            leftFace = GameObject.Instantiate(FourSides[1]);
         }
-        obj3.transform.parent = item.gObj.transform;
-        obj3.transform.localPosition = new Vector3(0, 0, -0.5f);
+        leftFace.transform.parent = cell.gObj.transform;
+        leftFace.transform.localPosition = new Vector3(0, 0, -0.5f);
         // This is the side at local z -0.5. Its rotation table differs from the +z side because
         // the face is mirrored.
-        obj3.transform.localEulerAngles = new Vector3(0, 0, zRotation5);
+        leftFace.transform.localEulerAngles = new Vector3(0, 0, leftZRotation);
 
     }
 

@@ -37,7 +37,6 @@ public class FieldOfView : MonoBehaviour
         // http://forum.unity3d.com/threads/field-of-view.810399/#post-3994620
 
         Vector3[] vertices = new Vector3[rayCount + 1 + 1];
-        Vector2[] uv = new Vector2[3];
         int[] triangles = new int[rayCount * 3];
 
         // Angle between neighbouring rays: 90 degrees of fov over 2 rays is 45 degrees.
@@ -48,43 +47,36 @@ public class FieldOfView : MonoBehaviour
         int vertexIndex = 1;
         int triangleIndex = 0;
         float currentAngle = -fov / 2;
-        var currentAngles = transform.eulerAngles;
         // correctionAngle rotates the fan from the world right axis onto the followed object's
         // heading.
         var correctReal = (this.correctionAngle + playerToFollowViewPoint.transform.eulerAngles.y);
         for (int i = 0; i <= rayCount; i++)
         {
             RaycastHit hit;
-            float dista = viewDistance;
+            float rayLength = viewDistance;
             Vector3 baseDir = Vector3.right;
-            Vector3 raDir = Quaternion.AngleAxis(currentAngle + correctReal, Vector3.up) * baseDir;
+            Vector3 rayDir = Quaternion.AngleAxis(currentAngle + correctReal, Vector3.up) * baseDir;
             Vector3 meshDir = Quaternion.AngleAxis(currentAngle + correctReal, Vector3.up) * baseDir;
             meshDir.y = 0;
-            Vector3 raEnd = raDir * viewDistance;
-            raEnd.y = this.playerToFollowViewPoint.transform.position.y;
             // Rays start at the followed point's height while the mesh sits at height 0; only the
             // hit distance is carried over to the mesh.
-            if (Physics.Raycast(this.playerToFollowViewPoint.transform.position, raDir, out hit, viewDistance))
+            if (Physics.Raycast(this.playerToFollowViewPoint.transform.position, rayDir, out hit, viewDistance))
             {
-                dista = hit.distance;
+                rayLength = hit.distance;
                 if (DebugLines)
                 {
-                    raEnd = raDir * hit.distance;
-                    raEnd.y = this.playerToFollowViewPoint.transform.position.y;
-                    Debug.DrawRay(this.playerToFollowViewPoint.transform.position, raDir * hit.distance, Color.blue, 0.1f);
+                    Debug.DrawRay(this.playerToFollowViewPoint.transform.position, rayDir * hit.distance, Color.blue, 0.1f);
                 }
             }
             else
             {
                 if (DebugLines)
                 {
-                    raEnd = raDir * viewDistance;
-                    raEnd.y = this.transform.position.y;
-                    Debug.DrawRay(this.playerToFollowViewPoint.transform.position, raDir * viewDistance, Color.blue, 0.1f);
+                    Debug.DrawRay(this.playerToFollowViewPoint.transform.position, rayDir * viewDistance, Color.blue, 0.1f);
                 }
             }
             // Vertices are offsets from the mesh's own position, so the mesh needs no rotation.
-            vertices[vertexIndex] = meshDir * dista;
+            vertices[vertexIndex] = meshDir * rayLength;
             // Each ray after the first closes a triangle with the centre and the previous ray.
             if (i > 0)
             {

@@ -161,47 +161,47 @@ public class GameControler : MonoBehaviour
         // Labels are appended in Black, White, Blue, Yellow order, so list index equals player
         // index; a missing child path shifts every later entry down.
         playerPassiveLabels = new List<TextMeshProUGUI>();
-        Transform lab1 = BlackPlayerBtn.transform.Find("Action/btn/Action/Label_Passive");
-        if(lab1!=null)
+        Transform blackLabel = BlackPlayerBtn.transform.Find("Action/btn/Action/Label_Passive");
+        if(blackLabel!=null)
         {
-            playerPassiveLabels.Add(lab1.GetComponent<TextMeshProUGUI>());
+            playerPassiveLabels.Add(blackLabel.GetComponent<TextMeshProUGUI>());
         }
-        Transform lab2 = WhitePlayerBtn.transform.Find("Action/btn/Action/Label_Passive");
-        if (lab2 != null)
+        Transform whiteLabel = WhitePlayerBtn.transform.Find("Action/btn/Action/Label_Passive");
+        if (whiteLabel != null)
         {
-            playerPassiveLabels.Add(lab2.GetComponent<TextMeshProUGUI>());
+            playerPassiveLabels.Add(whiteLabel.GetComponent<TextMeshProUGUI>());
         }
-        Transform lab3 = BluePlayerBtn.transform.Find("Action/btn/Action/Label_Passive");
-        if (lab3 != null)
+        Transform blueLabel = BluePlayerBtn.transform.Find("Action/btn/Action/Label_Passive");
+        if (blueLabel != null)
         {
-            playerPassiveLabels.Add(lab3.GetComponent<TextMeshProUGUI>());
+            playerPassiveLabels.Add(blueLabel.GetComponent<TextMeshProUGUI>());
         }
-        Transform lab4 = YellowPlayerBtn.transform.Find("Action/btn/Action/Label_Passive");
-        if (lab4 != null)
+        Transform yellowLabel = YellowPlayerBtn.transform.Find("Action/btn/Action/Label_Passive");
+        if (yellowLabel != null)
         {
-            playerPassiveLabels.Add(lab4.GetComponent<TextMeshProUGUI>());
+            playerPassiveLabels.Add(yellowLabel.GetComponent<TextMeshProUGUI>());
         }
 
         playerPassiveImages = new List<Image>();
-        Transform img1 = BlackPlayerBtn.transform.Find("Action/btn/Action/border_Passive");
-        if (img1 != null)
+        Transform blackBorder = BlackPlayerBtn.transform.Find("Action/btn/Action/border_Passive");
+        if (blackBorder != null)
         {
-            playerPassiveImages.Add(img1.GetComponent<Image>());
+            playerPassiveImages.Add(blackBorder.GetComponent<Image>());
         }
-        Transform img2 = WhitePlayerBtn.transform.Find("Action/btn/Action/border_Passive");
-        if (img2 != null)
+        Transform whiteBorder = WhitePlayerBtn.transform.Find("Action/btn/Action/border_Passive");
+        if (whiteBorder != null)
         {
-            playerPassiveImages.Add(img2.GetComponent<Image>());
+            playerPassiveImages.Add(whiteBorder.GetComponent<Image>());
         }
-        Transform img3 = BluePlayerBtn.transform.Find("Action/btn/Action/border_Passive");
-        if (img3 != null)
+        Transform blueBorder = BluePlayerBtn.transform.Find("Action/btn/Action/border_Passive");
+        if (blueBorder != null)
         {
-            playerPassiveImages.Add(img3.GetComponent<Image>());
+            playerPassiveImages.Add(blueBorder.GetComponent<Image>());
         }
-        Transform img4 = YellowPlayerBtn.transform.Find("Action/btn/Action/border_Passive");
-        if (img4 != null)
+        Transform yellowBorder = YellowPlayerBtn.transform.Find("Action/btn/Action/border_Passive");
+        if (yellowBorder != null)
         {
-            playerPassiveImages.Add(img4.GetComponent<Image>());
+            playerPassiveImages.Add(yellowBorder.GetComponent<Image>());
         }
 
 
@@ -214,14 +214,13 @@ public class GameControler : MonoBehaviour
     public bool mapOjectiveResults(int playersInGoalCount)
     {
         InGameManager ig = InGameManager.GetInstance();
-        List<Objective> objectives = ig.mapMakerWFC.mapObjectives;
         bool result = true;
         
-        foreach(Objective obj in objectives)
+        foreach(Objective objective in ig.mapMakerWFC.mapObjectives)
         {
             // ReachTheGoal has no case here: it passes by default, and reaching the goal is
             // enforced by the count>0 check in playersReachedGoal.
-            switch (obj.type)
+            switch (objective.type)
             {
                 case  (int)ObjectiveType.NoDetection :
                     // Any alert during the run fails this objective, even after the alert has
@@ -238,21 +237,21 @@ public class GameControler : MonoBehaviour
                     }
                     break;
                 case (int)ObjectiveType.KillAtLeast:
-                    // Example: obj.count 3 with 2 guards killed fails; 3 or more passes.
-                    if (ig.gameControler.guardsKilled < obj.count)
+                    // Example: objective.count 3 with 2 guards killed fails; 3 or more passes.
+                    if (ig.gameControler.guardsKilled < objective.count)
                     {
                         result = false;
                     }
                     break;
                 case (int)ObjectiveType.AtLeastPlayerSurvive:
                     // Only living players standing in the goal are counted here.
-                    if (playersInGoalCount < obj.count)
+                    if (playersInGoalCount < objective.count)
                     {
                         result = false;
                     }
                     break;
                 case (int)ObjectiveType.AtLeastBodyDroped:
-                    if (bodyAddedToGoal < obj.count)
+                    if (bodyAddedToGoal < objective.count)
                     {
                         result = false;
                     }
@@ -724,12 +723,12 @@ public class GameControler : MonoBehaviour
         {
             
             float timeSpent = Time.fixedTime - alertStartTime;
-            float timer =  alertMaxTime-(  timeSpent) ;
+            float timeLeft =  alertMaxTime-(  timeSpent) ;
             // Negative time left, once the alert has run past its limit but before Update clears
             // it, shows an empty text instead.
-            if (timer >= 0)
+            if (timeLeft >= 0)
             {
-                alertText.text = (timer).ToString("0.0");
+                alertText.text = (timeLeft).ToString("0.0");
             }
             else
             {

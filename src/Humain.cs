@@ -347,7 +347,6 @@ public class Humain : MonoBehaviour
 
         if (lastWt == null)
         {
-            var fpp = feetForPathing.position;
             sourcePoint = feetForPathing.position;
             // Start height is fixed just above ground level, whatever the feet height.
             sourcePoint.y = 0.005f;

@@ -137,10 +137,10 @@ public class InGameManager
     }
     #endregion
 
-    public void addGard(EvilGard p)
+    public void addGard(EvilGard gard)
     {
         Debug.Log("addings gard");
-        gards.Add(p);
+        gards.Add(gard);
         Debug.Log("done addings gard");
     }
     public void addGameControler(GameControler value)
@@ -322,11 +322,11 @@ public class InGameManager
     public List<PlatformMoveCtr> findPlatformsByCode(int code)
     {
         List<PlatformMoveCtr> toReturn = new List<PlatformMoveCtr>();
-        foreach(PlatformMoveCtr p in platforms)
+        foreach(PlatformMoveCtr platform in platforms)
         {
-            if(p.PlatformCode == code)
+            if(platform.PlatformCode == code)
             {
-                toReturn.Add(p);
+                toReturn.Add(platform);
             }
         }
         return toReturn;
@@ -339,11 +339,11 @@ public class InGameManager
     public List<PlatformMoveCtr> findOnePlatformsByCode(int code)
     {
         List<PlatformMoveCtr> toReturn = new List<PlatformMoveCtr>();
-        foreach (PlatformMoveCtr p in platforms)
+        foreach (PlatformMoveCtr platform in platforms)
         {
-            if (p.PlatformCode == code)
+            if (platform.PlatformCode == code)
             {
-                toReturn.Add(p);
+                toReturn.Add(platform);
                 break;
             }
         }

@@ -149,10 +149,10 @@ public class SecurityCamera : MonoBehaviour
     void callGuards(Player pl)
     {
         List<EvilGard> gards = InGameManager.GetInstance().allEvilGard();
-        Vector3 nextCamerasPosition = this.transform.position;
+        Vector3 cameraPosition = this.transform.position;
         foreach (EvilGard gard in gards)
         {
-            if ((nextCamerasPosition - gard.transform.position).magnitude <= this.callGuardRange)
+            if ((cameraPosition - gard.transform.position).magnitude <= this.callGuardRange)
             {
                 gard.playerCalled(pl.transform.position);
             }

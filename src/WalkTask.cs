@@ -22,7 +22,7 @@ public class WalkTask : Task
         destPoint = dest;
         // Set before asking, as the answer may come back during the call.
         pathCalculating = true;
-        PathCalculator.GetInstance().GetPath(new OnPathDelegate(onPathDone), source, dest);
+        PathCalculator.GetInstance().GetPath(onPathDone, source, dest);
     }
 
     private void onPathDone(Path p)

@@ -45,8 +45,8 @@ public class charactareAnimController : MonoBehaviour
     {
 
         // Only horizontal movement counts toward walk and run speeds.
-        Vector3 m_CharacterMouvement = input.mouveDirection;
-        m_CharacterMouvement.y = 0;
+        Vector3 characterMouvement = input.mouveDirection;
+        characterMouvement.y = 0;
         String nextAnimation = "idle";
         // Order of priority: intro override, then death, then weapon-based choice; the later
         // carry, pickup, drop and climb checks override the weapon result.
@@ -68,7 +68,7 @@ public class charactareAnimController : MonoBehaviour
             if (player.currentWeapon == Player.WeaponType.Empty || player.currentWeapon == Player.WeaponType.SmokeGrenad)
             {
                 ///normal================================================
-                if (m_CharacterMouvement.magnitude >= 0.1f)
+                if (characterMouvement.magnitude >= 0.1f)
                 {
                     nextAnimation = "Walk";
                     if (input.isCrouched)
@@ -76,7 +76,7 @@ public class charactareAnimController : MonoBehaviour
                         nextAnimation = "SneakWalk";
                     }
                 }
-                if (m_CharacterMouvement.magnitude >= animationSwithToRunSpeed)
+                if (characterMouvement.magnitude >= animationSwithToRunSpeed)
                 {
                     nextAnimation = "Run";
                 }
@@ -101,10 +101,10 @@ public class charactareAnimController : MonoBehaviour
                 // or knife fire.
                 if (!input.isCrouched)
                 {
-                    if (m_CharacterMouvement.magnitude >= 0.1f) {
+                    if (characterMouvement.magnitude >= 0.1f) {
                         nextAnimation = "WalkKnife";
                     }
-                    if (m_CharacterMouvement.magnitude >= animationSwithToRunSpeed)
+                    if (characterMouvement.magnitude >= animationSwithToRunSpeed)
                     {
                         nextAnimation = "RunKnife";
                     }
@@ -116,7 +116,7 @@ public class charactareAnimController : MonoBehaviour
                 else
                 {
                     nextAnimation = "Sneak";
-                    if (m_CharacterMouvement.magnitude >= 0.1f)
+                    if (characterMouvement.magnitude >= 0.1f)
                     {
                         nextAnimation = "SneakWalk";
                     }
@@ -128,11 +128,11 @@ public class charactareAnimController : MonoBehaviour
                 {
                     //standing
                     nextAnimation = "IdleStandRifle";
-                    if (m_CharacterMouvement.magnitude >= 0.1f)
+                    if (characterMouvement.magnitude >= 0.1f)
                     {
                         nextAnimation = "WalkRifle";
                     }
-                    if (m_CharacterMouvement.magnitude >= animationSwithToRunSpeed)
+                    if (characterMouvement.magnitude >= animationSwithToRunSpeed)
                     {
                         nextAnimation = "RunRifle";
                     }                    
@@ -145,7 +145,7 @@ public class charactareAnimController : MonoBehaviour
                 {
                     //sneaking
                     nextAnimation = "SneakIdleRifle";
-                    if (m_CharacterMouvement.magnitude >= 0.1f)
+                    if (characterMouvement.magnitude >= 0.1f)
                     {
                         nextAnimation = "SneakWalkRifle";
                     }                    
@@ -163,11 +163,11 @@ public class charactareAnimController : MonoBehaviour
                 {
                     //standing
                     nextAnimation = "IdleStandPistol";
-                    if (m_CharacterMouvement.magnitude >= 0.1f)
+                    if (characterMouvement.magnitude >= 0.1f)
                     {
                         nextAnimation = "WalkPistol";
                     }
-                    if (m_CharacterMouvement.magnitude >= animationSwithToRunSpeed)
+                    if (characterMouvement.magnitude >= animationSwithToRunSpeed)
                     {
                         nextAnimation = "RunPistol";
                     }
@@ -180,7 +180,7 @@ public class charactareAnimController : MonoBehaviour
                 {
                     //sneaking
                     nextAnimation = "Sneak";
-                    if (m_CharacterMouvement.magnitude >= 0.1f)
+                    if (characterMouvement.magnitude >= 0.1f)
                     {
                         nextAnimation = "SneakWalkPistol";
                     }
@@ -197,7 +197,7 @@ public class charactareAnimController : MonoBehaviour
             if (input.state == inputPlayer.PlayerState.Carry)
             {
                 nextAnimation = "CarryIdle";
-                if (m_CharacterMouvement.magnitude >= 0.1f)
+                if (characterMouvement.magnitude >= 0.1f)
                 {
                     nextAnimation = "CarryWalk";
                 }

@@ -7,7 +7,7 @@ using GS = EvilGard.GuardState;
 using OT = GameControler.ObjectiveType;
 
 /// <summary>
-/// The rules, branches and error paths the jobs rest on, and the slips mended in issue 6.
+/// The rules, branches and error paths the jobs rest on.
 /// </summary>
 public class RulesTests
 {
@@ -199,7 +199,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void Issue6_QuarterTurnedGates_90And270_GetTheirBoxesAlongTheBeam()
+    public void QuarterTurnedGates_90And270_GetTheirBoxesAlongTheBeam()
     {
         MapStruct m = new MapStruct();
         Remote(m);
@@ -216,7 +216,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void Issue6_FullStickRunsWhileCanRunOrRunKey_WalksAfterTheToggle()
+    public void FullStickRunsWhileCanRunOrRunKey_WalksAfterTheToggle()
     {
         Load(Floor(3, 12, 1, 1));
         Assert.Equal("Walk", C.RunWalkBtnText.text);
@@ -236,7 +236,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void Issue11_CallGuardsCallsAroundTheSelectedPlayerOnly()
+    public void CallGuardsCallsAroundTheSelectedPlayerOnly()
     {
         // The guard stands 10 m from the selected player and 5 m from the other.
         MapStruct m = Floor(12, 3, 1, 1, 6, 1);
@@ -249,7 +249,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void Issue11_EverySightingWaits1sBeforeTheShot_AlsoAfterARetry()
+    public void EverySightingWaits1sBeforeTheShot_AlsoAfterARetry()
     {
         MapStruct m = Floor(4, 8, 1, 1);
         Guard(m, 1, 6, 180);
